@@ -1,0 +1,57 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Lets the Escape or Android back key press this button while the button is interactable.
+/// </summary>
+public class ButtonRespondToEscape : MonoBehaviour {
+	public bool overrideOthers = false;
+	public bool isEnabled = true;
+
+	void Update () {
+		// GetKey is true every frame the key is held, so the click may fire on several frames.
+		if(isEnabled && Input.GetKey(KeyCode.Escape))
+		{
+			Button button = GetComponent<Button>();
+			if(button.interactable)
+			{
+				button.onClick.Invoke();
+			}
+		}
+	}
+
+	ButtonRespondToEscape[] list;
+
+	/// <summary>
+	/// An override button turns Escape handling back on for the others when it is shown.
+	/// </summary>
+	void OnEnable()
+	{
+		if(overrideOthers)
+		{
+			list = FindObjectsOfType<ButtonRespondToEscape>();
+			foreach(ButtonRespondToEscape respond in list)
+			{
+				if(respond != this)
+				{
+					respond.isEnabled = true;
+				}
+			}
+		}
+	}
+
+	void OnDisable()
+	{
+		if(overrideOthers)
+		{
+			// The list is only filled in OnEnable when overrideOthers is set.
+			foreach(ButtonRespondToEscape respond in list)
+			{
+				if(respond != this)
+				{
+					respond.isEnabled = false;
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,45 @@
+using UnityEngine;
+
+/// <summary>
+/// Runs late, at order 100, so EventController and GameController should already exist when
+/// OnEnable subscribes.
+/// </summary>
+[ScriptOrder(100)]
+public class MiniGameEvents : MonoBehaviour
+{
+    private MiniGameControl miniGameControl;
+    
+    private void OnEnable()
+    {
+        miniGameControl = GetComponent<MiniGameControl>();
+        // With no MiniGameControl nothing is subscribed, yet OnDisable still tries to unsubscribe.
+        if(miniGameControl)
+        {
+            GlitchDebug.Log("********************************** AddedEvents", "GUI");
+            EventController.Instance.OnMiniGameFinished += GameController.Instance.MiniGameEnded;
+            EventController.Instance.OnMiniGamePaused += miniGameControl.PauseMiniGame;
+            EventController.Instance.OnMiniGameStarted += miniGameControl.StartMiniGame;
+        }
+    }
+    
+    private void OnDisable()
+    {
+        GlitchDebug.Log("********************************** RemovedEvents", "GUI");
+        // Each handler is removed only while its singleton still exists, so touching Instance
+        // during teardown cannot create a new one.
+        if(EventController.IsInstantiated() && GameController.IsInstantiated())
+        {
+            EventController.Instance.OnMiniGameFinished -= GameController.Instance.MiniGameEnded;
+        }
+        
+        if(EventController.IsInstantiated())
+        {
+            EventController.Instance.OnMiniGamePaused -= miniGameControl.PauseMiniGame;
+        }
+        
+        if(EventController.IsInstantiated())
+        {
+            EventController.Instance.OnMiniGameStarted -= miniGameControl.StartMiniGame;
+        }
+    }
+}
