@@ -1,0 +1,40 @@
+using UnityEngine;
+using TMPro;
+
+/// <summary>
+/// Gives its text the font of its style for the current language, and again whenever the styles
+/// are rebuilt.
+/// </summary>
+public class GlitchTextMeshProStyle : MonoBehaviour {
+
+	public enum GlitchTextMeshProStyles {
+		Default
+	}
+
+	public GlitchTextMeshProStyles style;
+
+	private GameDataController gameData;
+
+	void OnEnable () {
+		gameData = GameDataController.Instance;
+		gameData.OnRefreshTextMeshProStyles += RefreshStyle;
+	}
+
+	void OnDisable () {
+		if (gameData != null) {
+			gameData.OnRefreshTextMeshProStyles -= RefreshStyle;
+		}
+	}
+
+	public void RefreshStyle () {
+		GlitchTextMeshProFont[] fonts = GameDataController.Instance.CurrentFontAssets;
+		if (fonts == null) {
+			return;
+		}
+		foreach (GlitchTextMeshProFont font in fonts) {
+			if (font != null && font.style == style && font.font != null) {
+				GetComponent<TextMeshProUGUI>().font = font.font;
+			}
+		}
+	}
+}
