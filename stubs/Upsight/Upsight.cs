@@ -32,6 +32,18 @@ public class UpsightManager : MonoBehaviour {
 
 	static UpsightManager instance;
 
+	// EngineLoop.Reset destroys scripts without OnDisable, so their handlers are dropped here.
+	static UpsightManager () {
+		EngineLoop.Resetting += () => {
+			contentRequestLoadedEvent = null;
+			contentRequestFailedEvent = null;
+			contentPreloadSucceededEvent = null;
+			contentPreloadFailedEvent = null;
+			contentWillDisplayEvent = null;
+			contentDismissedEvent = null;
+		};
+	}
+
 	internal static void RequestFailsLater (string placementID) {
 		if (instance == null) {
 			GameObject go = new GameObject("UpsightManager");
