@@ -111,11 +111,8 @@ public class ShopController : MonoBehaviour
     {
         bool isLocked = false;
 
-        if ((priceType.Equals(PriceType.Free) && playerHighscore < GetUnlockingHighScore(priceType)) ||
-            (priceType.Equals(PriceType.Bronze) && playerHighscore < GetUnlockingHighScore(priceType)) ||
-            (priceType.Equals(PriceType.Silver) && playerHighscore < GetUnlockingHighScore(priceType)) ||
-            (priceType.Equals(PriceType.Gold) && playerHighscore < GetUnlockingHighScore(priceType)) ||
-            (priceType.Equals(PriceType.Platinum) && playerHighscore < GetUnlockingHighScore(priceType)))
+        // Every tier, Normal too, is locked below its unlocking highscore.
+        if (playerHighscore < GetUnlockingHighScore(priceType))
         {
             isLocked = true;
         }
