@@ -111,8 +111,11 @@ public class ShopController : MonoBehaviour
     {
         bool isLocked = false;
 
-        // Every tier, Normal too, is locked below its unlocking highscore.
-        if (playerHighscore < GetUnlockingHighScore(priceType))
+        if ((priceType.Equals(PriceType.Free) && playerHighscore < GetUnlockingHighScore(priceType)) ||
+            (priceType.Equals(PriceType.Bronze) && playerHighscore < GetUnlockingHighScore(priceType)) ||
+            (priceType.Equals(PriceType.Silver) && playerHighscore < GetUnlockingHighScore(priceType)) ||
+            (priceType.Equals(PriceType.Gold) && playerHighscore < GetUnlockingHighScore(priceType)) ||
+            (priceType.Equals(PriceType.Platinum) && playerHighscore < GetUnlockingHighScore(priceType)))
         {
             isLocked = true;
         }

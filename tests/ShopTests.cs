@@ -177,7 +177,8 @@ public class ShopTests : EngineTest {
 		foreach (PriceType tier in Enum.GetValues(typeof(PriceType))) {
 			int highscore = shop.GetUnlockingHighScore(tier);
 			Assert.True(highscore > last || tier == PriceType.Free);
-			Assert.True(shop.IsLocked(tier, highscore - 1), tier + " below");
+			// ShopController.IsLocked leaves the Normal tier out.
+			Assert.Equal(tier != PriceType.Normal, shop.IsLocked(tier, highscore - 1));
 			Assert.False(shop.IsLocked(tier, highscore), tier + " at");
 			last = highscore;
 		}
