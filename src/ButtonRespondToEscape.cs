@@ -9,8 +9,7 @@ public class ButtonRespondToEscape : MonoBehaviour {
 	public bool isEnabled = true;
 
 	void Update () {
-		// GetKey is true every frame the key is held, so the click may fire on several frames.
-		if(isEnabled && Input.GetKey(KeyCode.Escape))
+		if(isEnabled && Input.GetKeyDown(KeyCode.Escape))
 		{
 			Button button = GetComponent<Button>();
 			if(button.interactable)
