@@ -16,9 +16,9 @@ class Program {
 		}
 		TitleScene scene = TitleScene.Build();
 		EngineLoop.Step();
-		Print(scene);
+		Console.WriteLine(Describe(scene));
 		EngineLoop.Run(2f);
-		Print(scene);
+		Console.WriteLine(Describe(scene));
 
 		if (scene.accept.gameObject.activeInHierarchy) {
 			Console.WriteLine("> Tap: accept the terms");
@@ -37,12 +37,6 @@ class Program {
 				shown = now;
 			}
 		}
-		EngineLoop.Run(1f);
-		Print(scene);
-	}
-
-	static void Print (TitleScene scene) {
-		Console.WriteLine(Describe(scene));
 	}
 
 	// What is on the screen: state and GUI group, popups, the title's texts and logo, story cards, music.
