@@ -105,8 +105,8 @@ public class GameDataController : MonoBehaviour {
             }
 
         }
-        // Otherwise, default to English
-        else {
+        // Otherwise, default to English unless a saved language is already set
+        else if (currentLanguage == null) {
             Debug.Log("DEFAULTING TO ENGLISH");
             // Used only when the system language is not among the supported ones.
             SetCurrentLanguage("en");
@@ -190,8 +190,8 @@ public class GameDataController : MonoBehaviour {
 
     /// <summary>
     /// Loads TextMeshProFont assets from the given bundle or, when null, from the "fonts" file in
-    /// persistentDataPath, then points each language entry's Atlas at the matching font. Styles are
-    /// not rebuilt here.
+    /// persistentDataPath, then points each language entry's Atlas at the matching font and, when
+    /// any changed, rebuilds the styles.
     /// </summary>
     public IEnumerator UpdateFontAssets (AssetBundle fontBundle = null) {
         bool UpdateFonts = true;
@@ -340,6 +340,7 @@ public class GameDataController : MonoBehaviour {
             if (fontsUpdated)
             {
                 GlitchDebug.Log("Refreshing styles!", "warning");
+                RefreshStyles();
             }
         }
     }

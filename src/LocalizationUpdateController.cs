@@ -76,7 +76,7 @@ public class LocalizationUpdateController : MonoBehaviour {
 		// A version of 0 online means no fonts to download.
 		int onlineVersion = (int)AppInitializer.fontVersion;
 		bool success = false;
-		
+		string bundleName = "fonts";
 		
 		if(PlayerPrefs.HasKey("fontVersion"))
 		{
@@ -87,7 +87,6 @@ public class LocalizationUpdateController : MonoBehaviour {
 		if(currentVersion != onlineVersion && onlineVersion != 0)
 		{
 			// there's a new font version!
-			string bundleName = "fonts";
 			string localFilename = Application.persistentDataPath + "/" + bundleName;
 			
 			GlitchDebug.Log("Attempting download font asset  ", "LOCALIZATION");
@@ -130,6 +129,11 @@ public class LocalizationUpdateController : MonoBehaviour {
 		if(success)
 			GlitchDebug.Log("Updating font assets Complete.", "LOCALIZATION");
 		
+		// Hands the fonts on: the bundle just downloaded, or (null) the saved file.
+		if(onlineVersion != 0 && PlayerPrefs.GetInt("fontVersion") == onlineVersion)
+		{
+			yield return StartCoroutine(GameDataController.Instance.UpdateFontAssets(AssetBundleManager.getAssetBundle(bundleName)));
+		}
 	}
 
 

@@ -53,7 +53,7 @@ namespace SmartLocalization {
 			ChangeLanguage(cultureInfo.languageCode);
 		}
 
-		// A downloaded copy in persistentDataPath wins over the built-in file.
+		// A downloaded copy in persistentDataPath wins over the built-in file, unless it cannot be read.
 		public void ChangeLanguage (string languageCode) {
 			if (!IsLanguageSupported(languageCode)) {
 				if (VerboseLogging) {
@@ -62,10 +62,12 @@ namespace SmartLocalization {
 				return;
 			}
 			string file = Path.Combine(Application.persistentDataPath, "Language." + languageCode + ".resx");
-			if (!File.Exists(file)) {
-				file = BuiltInFile(languageCode);
+			try {
+				ChangeLanguageWithData(File.ReadAllText(file), languageCode);
 			}
-			ChangeLanguageWithData(File.ReadAllText(file), languageCode);
+			catch (System.Exception) {
+				ChangeLanguageWithData(File.ReadAllText(BuiltInFile(languageCode)), languageCode);
+			}
 		}
 
 		public void ChangeLanguageWithData (string languageDataInResX, string languageCode) {
