@@ -9,11 +9,12 @@ using Xunit;
 /// </summary>
 public class TitleScreenTests : EngineTest {
 
-	// The SDKs start once per app run: a new run starts them again.
+	// The SDKs start once per app run and the language is kept for it: a new run starts afresh.
 	internal static void NewAppRun () {
 		foreach (System.Type type in new System.Type[] { typeof(UpsightController), typeof(FreewheelController) }) {
 			type.GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		}
+		typeof(GameDataController).GetField("currentLanguage", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
 	static TitleScene Start () {
