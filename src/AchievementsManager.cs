@@ -127,11 +127,11 @@ public class AchievementsManager {
 	{
 		pancakesCatchCounter ++;
 		// Reports when the count has risen by more than 50 since the last report, or has passed
-		// 1000; with 100 catches it reports at 51 and 102.
-		if(pancakesCatchCounter - pancakesFlipLastReport > jiuJitsuSecondMoveMax || pancakesCatchCounter > pancakesFlipMax)
+		// the target of 100; 51 catches report 51%.
+		if(pancakesCatchCounter - pancakesFlipLastReport > jiuJitsuSecondMoveMax || pancakesCatchCounter > pancakesCatchMax)
 		{
 			pancakesFlipLastReport = pancakesCatchCounter;
-			ReportAchievement(AchievementPancakeCatch, pancakesCatchCounter/ (float)pancakesFlipMax, true);
+			ReportAchievement(AchievementPancakeCatch, pancakesCatchCounter/ (float)pancakesCatchMax, true);
 		}
 	}
 	
@@ -169,8 +169,8 @@ public class AchievementsManager {
 	{
 		if(dropTargets >= 5)
 		{
-			// Progress is 100 here and becomes 10000 after scaling.
-			ReportAchievement(AchievementPurikuraPhoto, (float)100, true);
+			// Progress is a fraction of 1, so one photo completes it (100%).
+			ReportAchievement(AchievementPurikuraPhoto, 1f, true);
 			purikuraPhotoCounter ++;
 			ReportAchievement(AchievementPurikuraPhoto10, (float)purikuraPhotoCounter/(float)10, true);
 		}

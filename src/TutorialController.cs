@@ -163,7 +163,7 @@ public class TutorialController : MonoBehaviour {
 
         // Marks the tutorial finished when the requested range ends within the message array.
         if (index + (count >= 0 ? count : 0) <= messages.Length - 1) {
-            PlayerPrefs.SetInt ("FinishedTutorial" + GameController.Instance.currentGame, 1);
+            PlayerPrefs.SetInt ("FinishedTutorial" + GameController.Instance.currentGame.gameId, 1);
         }
         
 	}
