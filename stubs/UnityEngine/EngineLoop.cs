@@ -13,6 +13,8 @@ namespace UnityEngine
 		internal static List<Coroutine> coroutines = new List<Coroutine>();
 		internal static int pendingLevel = -1;
 		internal static event Action Resetting;
+		// Per-frame hook for other stand-ins (network messages), run before Start and Update.
+		internal static event Action Frame;
 		static Dictionary<Type, int> orders = new Dictionary<Type, int>();
 		static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 
@@ -20,6 +22,7 @@ namespace UnityEngine
 		{
 			Time.Advance(deltaTime);
 			Input.NewFrame();
+			if (Frame != null) Frame();
 			List<MonoBehaviour> list = Behaviours();
 			foreach (MonoBehaviour mb in list)
 				if (mb.enableCalled && !mb.destroyed && !mb.started)
