@@ -142,6 +142,7 @@ public class MultiplayerConnector : MonoBehaviour {
 		lobby = lobbyName.ToUpperInvariant();
 		sessionID = System.Guid.NewGuid ();
 		MasterServerLobbyConnector.Instance.Join ("WBB", lobby);           
+		WaitForConnection();
 	}
 
 	public string LobbyNameGenerator(int length = 5)

@@ -124,7 +124,6 @@ public class LobbyTests : IDisposable {
 		Assert.Matches("^[A-Z1-9]{5}$", code);
 		Until(() => h.Lobby.hostSucceeded, h);
 		c.Lobby.Join(code.ToLowerInvariant());
-		c.Lobby.WaitForConnection();
 		Until(() => h.Players.ListOfPlayers.Count == 2 && c.Players.ListOfPlayers.Count == 2 && h.Lobby.seedAccepted, h, c);
 		return new[] { h, c };
 	}
