@@ -1,19 +1,17 @@
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 using TMPro;
 
 /// <summary>
 /// The host: builds the title scene, runs the engine loop, taps as a player would and prints what
-/// the screen shows. An optional argument (a language code) is saved as the language setting first.
+/// the screen shows. An optional argument (a language code) is chosen on the settings screen first.
+/// The run ends as the player closes the app.
 /// </summary>
 class Program {
 
 	static void Main (string[] args) {
 		Console.WriteLine("Saved data: " + Application.persistentDataPath);
-		if (args.Length > 0) {
-			PlayerPrefs.SetString("LanguageSettings", args[0]);
-			PlayerPrefs.Save();
-		}
 		TitleScene scene = TitleScene.Build();
 		EngineLoop.Step();
 		Console.WriteLine(Describe(scene));
@@ -24,6 +22,21 @@ class Program {
 			Console.WriteLine("> Tap: accept the terms");
 			scene.accept.onClick.Invoke();
 			EngineLoop.Step();
+		}
+		if (args.Length > 0) {
+			Console.WriteLine("> Tap: " + scene.title.MenuButtonText.text);
+			scene.settings.onClick.Invoke();
+			EngineLoop.Step();
+			Console.WriteLine(Describe(scene));
+			LanguageButton language = scene.languages.Find(x => x.languageCode == args[0]);
+			if (language != null) {
+				Console.WriteLine("> Tap: " + args[0]);
+				language.GetComponent<Button>().onClick.Invoke();
+			}
+			Console.WriteLine("> Tap: Back");
+			scene.settingsBack.onClick.Invoke();
+			EngineLoop.Step();
+			Console.WriteLine(Describe(scene));
 		}
 		Console.WriteLine("> Tap: " + scene.title.PlayButtonText.text);
 		scene.play.onClick.Invoke();
@@ -37,6 +50,8 @@ class Program {
 				shown = now;
 			}
 		}
+		Console.WriteLine("> The player closes the app");
+		Application.Quit();
 	}
 
 	// What is on the screen: state and GUI group, popups, the title's texts and logo, story cards, music.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.Events;
@@ -16,6 +17,8 @@ public class TitleScene {
 	public StoryCardScript story;
 	public UniWebViewSettings webView;
 	public Button play, settings, privacy, moreGames, back, accept, storyButton1, storyButton2;
+	public Button mute, achievements, leaderboards, settingsBack;
+	public List<LanguageButton> languages = new List<LanguageButton>();
 
 	public static TitleScene Build () {
 		TitleScene s = new TitleScene();
@@ -26,7 +29,7 @@ public class TitleScene {
 		s.gui = canvas.gameObject.AddComponent<GUI_Controller>();
 		GameObject titleGroup = Group(s.gui, canvas, "TitleGroup", GameState.State_Title);
 		Group(s.gui, canvas, "GameStartedGroup", GameState.State_GameStarted).SetActive(false);
-		Group(s.gui, canvas, "SettingsGroup", GameState.State_Settings).SetActive(false);
+		GameObject settingsGroup = Group(s.gui, canvas, "SettingsGroup", GameState.State_Settings);
 
 		TitleCardScript t = titleGroup.AddComponent<TitleCardScript>();
 		s.title = t;
@@ -70,6 +73,23 @@ public class TitleScene {
 		story.storyText2 = Text(story.storyCard2, "Text");
 		story.storyCard2.gameObject.SetActive(false);
 
+		// The settings screen: one button per language file, mute, achievements, leaderboards, back.
+		Script_GUI_Settings settingsScript = settingsGroup.AddComponent<Script_GUI_Settings>();
+		settingsScript.titleCardScript = t;
+		foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "Localization"), "Language.*.resx")) {
+			string code = Path.GetFileName(file).Split('.')[1];
+			Button language = Add(settingsGroup.transform, "Language_" + code, typeof(Image), typeof(Button)).GetComponent<Button>();
+			LanguageButton languageButton = language.gameObject.AddComponent<LanguageButton>();
+			languageButton.languageCode = code;
+			language.onClick.AddListener(() => settingsScript.SelectLanguage(languageButton));
+			s.languages.Add(languageButton);
+		}
+		s.mute = Btn(settingsGroup.transform, "MuteButton", settingsScript.MuteSound);
+		s.achievements = Btn(settingsGroup.transform, "AchievementsButton", settingsScript.ShowAchievements);
+		s.leaderboards = Btn(settingsGroup.transform, "LeaderboardsButton", settingsScript.ShowLeaderboards);
+		s.settingsBack = Btn(settingsGroup.transform, "BackButton", settingsScript.Back);
+		settingsGroup.SetActive(false);
+
 		s.gui.TOUPopup = Add(canvas, "TOUPopup", typeof(Image)).transform;
 		s.accept = Btn(s.gui.TOUPopup, "AcceptButton", s.gui.AcceptTOU);
 		s.gui.TOUPopup.gameObject.SetActive(false);
@@ -79,6 +99,7 @@ public class TitleScene {
 
 		s.webView = new GameObject("WebView").AddComponent<UniWebViewSettings>();
 		new GameObject("UpsightManager").AddComponent<UpsightController>();
+		new GameObject("PlayerController").AddComponent<PlayerController>();
 		GameMusic menu = new GameMusic();
 		menu.gameId = -1;
 		menu.clip = new AudioClip();

@@ -166,9 +166,8 @@ public class LocalizationUpdateController : MonoBehaviour {
 		{
 			try 
 			{
-				GameDataController.RefreshLangaugeManager();
-
 				File.WriteAllText(localFilename, webClient.text);
+				GameDataController.RefreshLangaugeManager();
 				success = true;
 				GlitchDebug.Log("Downloading Language file completed", "LOCALIZATION");
 				
@@ -229,6 +228,10 @@ public class LocalizationUpdateController : MonoBehaviour {
 		if(!success)
 		{
 			GlitchDebug.Log("Using default language file", "LOCALIZATION");
+		}
+		else
+		{
+			GameDataController.Instance.UpdateGameLocalizedVariables();
 		}
 		yield return null;
 		

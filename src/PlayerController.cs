@@ -3,7 +3,8 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// Held by the scene: loads the saved user data when it wakes and keeps the lobby's player list.
+/// Held by the scene and kept across levels: the first one loads the saved user data when it wakes
+/// and keeps the lobby's player list; a later copy destroys itself.
 /// </summary>
 public class PlayerController : MonoBehaviour {
 
@@ -15,8 +16,14 @@ public class PlayerController : MonoBehaviour {
 	private SavingUserData savingUserData = new SavingUserData();
 
 	void Awake () {
-		Instance = this;
-		savingUserData.LoadUserData();
+		if (Instance == null) {
+			Instance = this;
+			DontDestroyOnLoad(this);
+			savingUserData.LoadUserData();
+		}
+		else if (this != Instance) {
+			Destroy(gameObject);
+		}
 	}
 
 	public void SaveUserDataToDevice () {

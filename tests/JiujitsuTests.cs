@@ -145,6 +145,22 @@ public class JiujitsuTests : JudoSceneTest {
 	}
 
 	[Fact]
+	public void TheTitlesPlayerControllerSavesTheRoundAfterTheLevelLoads() {
+		Make<PlayerController>("PlayerController", Vector3.zero);
+		Application.LoadLevel(2);
+		EngineLoop.Step();
+		StartRound();
+		SwipeGroup();
+		EngineLoop.Run(12f);
+		Assert.True(judo.gameEnded);
+
+		EngineLoop.Reset();
+		User.ListOfGamesPlayed.Clear();
+		Make<PlayerController>("PlayerController", Vector3.zero);
+		Assert.Equal(1, User.ListOfGamesPlayed.Find(g => g.GameId == 1).Highscore);
+	}
+
+	[Fact]
 	public void SwipeOffThePathMakesNoProgressAndLiftingResetsIt() {
 		StartRound();
 		Challenge c = judo.currentChallengeGroup.challenges[0];

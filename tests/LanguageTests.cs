@@ -6,10 +6,11 @@ using System.Reflection;
 using SmartLocalization;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Language, settings and font updates on a device whose system language ("de") the game lacks.
+/// Language, settings and font updates; Launch starts on a device whose system language ("de") the game lacks.
 /// The language server is a local folder reached by a file:// URL from the config.
 /// </summary>
 public class LanguageTests : EngineTest {
@@ -54,21 +55,40 @@ public class LanguageTests : EngineTest {
 	}
 
 	[Fact]
-	public void SavedLanguageAndMuteComeBackAndDownloadedTextsAreUsed() {
+	public void SettingsScreenChoosesLanguageAndMuteAndTheNextStartRestoresThem() {
+		TitleScreenTests.NewAppRun();
+		TitleScene scene = TitleScene.Build();
+		EngineLoop.Run(2f);
+		scene.settings.onClick.Invoke();
+		Assert.Equal(GameState.State_Settings, GameController.Instance.currentGameState);
+		scene.languages.Find(x => x.languageCode == "es").GetComponent<Button>().onClick.Invoke();
+		scene.mute.onClick.Invoke();
+		Assert.Equal("Paseo en segway", GameDataController.Instance.GetGameByGameId(2).gameName);
+		scene.settingsBack.onClick.Invoke();
+		Assert.Equal(GameState.State_Title, GameController.Instance.currentGameState);
+		Assert.Equal("Jugar", scene.title.PlayButtonText.text);
+		Assert.Equal("WBB_FFA_Logo_2004x586_es", scene.title.imgLogo.sprite.name);
+
+		Application.Quit();
+		EngineLoop.Reset();
+		TitleScreenTests.NewAppRun();
+		scene = TitleScene.Build();
+		EngineLoop.Run(2f);
+		Assert.Equal("es", GameDataController.Instance.GetCurrentLanguage().languageCode);
+		Assert.Equal("Jugar", scene.title.PlayButtonText.text);
+		Assert.True(GameController.Instance.IsMute());
+		Assert.Equal(0f, AudioListener.volume);
+	}
+
+	[Fact]
+	public void DownloadedTextsAreUsedAtOnceAndTheSavedCopyWhenOffline() {
 		Save("LanguageSettings", "es");
-		Save("MuteSettings", 1);
 		File.WriteAllText(Path.Combine(server, "Language.es.resx"), BuiltIn("es").Replace(">Paseo en segway<", ">Segway nuevo<"));
 
 		GameDataController data = Launch(0);
 		Assert.Equal("es", data.GetCurrentLanguage().languageCode);
-		Assert.Equal("Paseo en segway", data.GetGameByGameId(2).gameName);
-		Assert.Equal("Desliza por los movimientos antes de que se vacíe el medidor.", data.GetGameByGameId(1).gameIntroduction);
-		Assert.True(GameController.Instance.IsMute());
-		Assert.Equal(0f, AudioListener.volume);
-
-		GameDataController.RefreshLangaugeManager();
-		data.UpdateGameLocalizedVariables();
 		Assert.Equal("Segway nuevo", data.GetGameByGameId(2).gameName);
+		Assert.Equal("Desliza por los movimientos antes de que se vacíe el medidor.", data.GetGameByGameId(1).gameIntroduction);
 
 		// Next start with the server gone: the saved copy is used.
 		Directory.Delete(server, true);

@@ -9,7 +9,7 @@ namespace UnityEngine
 {
 	public static class Application
 	{
-		static string dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "UnityGameStandIn");
+		static string dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "UnityGameStandIn");
 
 		public static string persistentDataPath
 		{
@@ -32,7 +32,12 @@ namespace UnityEngine
 		// DontDestroyOnLoad is destroyed, loadedLevel is set and OnLevelWasLoaded(level) is sent.
 		public static void LoadLevel(int index) { EngineLoop.pendingLevel = index; }
 
-		public static void Quit() { EngineLoop.Broadcast("OnApplicationQuit"); }
+		// Like the engine, PlayerPrefs are written when the app quits.
+		public static void Quit()
+		{
+			EngineLoop.Broadcast("OnApplicationQuit");
+			PlayerPrefs.Save();
+		}
 	}
 
 	// Values are kept as "i:", "f:" or "s:" plus the text, in a JSON file in persistentDataPath.
