@@ -109,6 +109,7 @@ public class GameController : MonoBehaviour {
 				played.Highscore = score;
 			}
 		}
+		AchievementsManager.ReportScore(currentGame.leaderboardId, score);
 		User.coinsEarned += score;
 		if (PlayerController.Instance != null) {
 			PlayerController.Instance.SaveUserDataToDevice();

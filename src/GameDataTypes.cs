@@ -8,6 +8,7 @@ public class GameData {
 	public int LevelId;
 	public string gameName;
 	public string gameIntroduction;
+	public string leaderboardId;
 	public TutorialMessage[] tutorialMessages;
 }
 

@@ -8,7 +8,7 @@ public class AchievementsTests {
 	}
 
 	[Fact]
-	public void ProgressIsReportedAsPercentOfEachTarget() {
+	public void ProgressIsReportedAsPercentOfEachTargetAndNeverFalls() {
 		GlitchNative.Achievements.Clear();
 		typeof(AchievementsManager).GetField("pancakesFlipLastReport", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
 		AchievementsManager.NewSession();
@@ -37,6 +37,6 @@ public class AchievementsTests {
 		Assert.Equal(30f, Reported(AchievementsManager.AchievementJiuJitsuMove50), 3);
 		Assert.Equal(100f, Reported(AchievementsManager.AchievementPurikuraPhoto), 3);
 		Assert.Equal(20f, Reported(AchievementsManager.AchievementPurikuraPhoto10), 3);
-		Assert.Equal(10f, Reported(AchievementsManager.AchievementBearistaSpill), 3);
+		Assert.Equal(30f, Reported(AchievementsManager.AchievementBearistaSpill), 3);
 	}
 }

@@ -20,6 +20,7 @@ public abstract class JudoSceneTest : EngineTest {
 		User.ListOfGamesPlayed.Clear();
 		User.coinsEarned = 0;
 		GlitchNative.Achievements.Clear();
+		GlitchNative.Leaderboards.Clear();
 		Random.InitState(7);
 	}
 
@@ -84,10 +85,10 @@ public abstract class JudoSceneTest : EngineTest {
 		EngineLoop.Run(3.1f);
 	}
 
-	// Holds a finger (or the mouse) frame by frame along the shown path up to a fraction of it, offset upwards.
-	protected static void Drag(Challenge c, float upTo, float offset = 0f, bool mouse = false) {
+	// Holds a finger (or the mouse) frame by frame along the shown path from a fraction of it up to another, offset upwards.
+	protected static void Drag(Challenge c, float upTo, float offset = 0f, bool mouse = false, float from = 0f) {
 		for (int i = 0; i <= 10; i++) {
-			Vector3 p = Vector3.Lerp(c.startPoint.position, c.endPoint.position, upTo * i / 10f) + Vector3.up * offset;
+			Vector3 p = Vector3.Lerp(c.startPoint.position, c.endPoint.position, from + (upTo - from) * i / 10f) + Vector3.up * offset;
 			Vector2 screen = new Vector2(p.x, p.y) * (Screen.height / 10f) + new Vector2(Screen.width / 2f, Screen.height / 2f);
 			if (mouse) {
 				Input.SetMouse(screen, true);
@@ -142,14 +143,28 @@ public class JiujitsuTests : JudoSceneTest {
 		Assert.Equal(7, User.ListOfGamesPlayed.Find(g => g.GameId == 1).Highscore);
 		Assert.Equal(7, User.coinsEarned);
 		Assert.Equal(Color.red, judo.currentChallengeGroup.challenges[0].GetComponent<SpriteRenderer>().color);
+		Assert.Equal(7, GlitchNative.Leaderboards[AchievementsManager.LeaderboardJiuJitsu]);
+
+		Application.LoadLevel(2);
+		EngineLoop.Step();
+		StartRound();
+		EngineLoop.Run(12f);
+		Assert.True(judo.gameEnded);
+		Assert.Equal(7, GlitchNative.Leaderboards[AchievementsManager.LeaderboardJiuJitsu]);
 	}
 
 	[Fact]
-	public void SwipeOffThePathMakesNoProgressAndLiftingResetsIt() {
+	public void OnlyASwipeAlongThePathFromItsStartMakesProgressAndLiftingResetsIt() {
 		StartRound();
 		Challenge c = judo.currentChallengeGroup.challenges[0];
 		Drag(c, 1f, 1f);
 		Assert.Equal(0f, c.progress);
+		Lift();
+		Drag(c, 1f, 0f, false, 1f);
+		Assert.Equal(0f, c.progress);
+		Lift();
+		Drag(c, 0f, 0f, false, 1f);
+		Assert.False(c.IsCompletelyFinished());
 		Lift();
 		Drag(c, 0.6f, 0f, true);
 		Assert.Equal(0.6f, c.progress, 3);
@@ -161,6 +176,8 @@ public class JiujitsuTests : JudoSceneTest {
 		EngineLoop.Run(0.6f);
 		Assert.False(swipeSound.isPlaying);
 		Assert.Equal("0", gui.scoreText.text);
+		Drag(c, 0.9f);
+		Assert.Equal(1f, c.progress);
 	}
 
 	[Fact]

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public static class GlitchNative {
-	// Last reported percent per achievement id, and best score per leaderboard id.
+	// Highest reported percent per achievement id, and best score per leaderboard id.
 	public static readonly Dictionary<string, float> Achievements = new Dictionary<string, float>();
 	public static readonly Dictionary<string, long> Leaderboards = new Dictionary<string, long>();
 
@@ -29,7 +29,10 @@ public static class GlitchNative {
 
 	public static void GameCenterReportAchievement (string achievementId, float percent, bool showBanner) {
 		Debug.Log("GlitchNative: GameCenterReportAchievement " + achievementId + " " + percent + " " + showBanner);
-		Achievements[achievementId] = percent;
+		float best;
+		if (!Achievements.TryGetValue(achievementId, out best) || percent > best) {
+			Achievements[achievementId] = percent;
+		}
 	}
 
 	public static void GameCenterResetAchievements () {
