@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -67,6 +68,8 @@ public class SceneryTests : EngineTest {
 	[Fact]
 	public void TentsTakeARandomSpriteAndKeepExactlyOneFlag() {
 		GameObject prefab = (GameObject)Resources.Load("FestivalTent");
+		Random.InitState(1);
+		HashSet<string> sprites = new HashSet<string>();
 		for (int i = 0; i < 5; i++) {
 			GameObject tent = (GameObject)Object.Instantiate(prefab);
 			int flagsOn = 0;
@@ -75,24 +78,32 @@ public class SceneryTests : EngineTest {
 			}
 			Assert.Equal(1, flagsOn);
 			Assert.StartsWith("Tent", tent.GetComponent<SpriteRenderer>().sprite.name);
+			sprites.Add(tent.GetComponent<SpriteRenderer>().sprite.name);
 		}
+		Assert.Equal(2, sprites.Count);
 	}
 
 	[Fact]
 	public void TextureScrollsWithTimeAndShadowFollowsThePlayer() {
 		MeshRenderer water = Make<MeshRenderer>("Water", Vector3.zero);
-		water.gameObject.AddComponent<TextureScroller>().increment = 0.01f;
+		water.sharedMaterials = new Material[2];
+		TextureScroller scroller = water.gameObject.AddComponent<TextureScroller>();
+		scroller.increment = 0.01f;
+		scroller.id = 1;
 		Transform player = new GameObject("Player").transform;
 		player.position = new Vector3(3, 2, 5);
 		FollowPlayerScript shadow = Make<FollowPlayerScript>("Shadow", Vector3.zero);
 		shadow.player = player;
 
 		EngineLoop.Run(0.5f);
-		Assert.Equal(0.3f, water.material.GetTextureOffset("_MainTex").y, 3);
+		Assert.Equal(0.3f, water.materials[1].GetTextureOffset("_MainTex").y, 3);
 		Near(new Vector3(3, -0.01f, 5), shadow.transform.position);
 		player.position = new Vector3(-4, 1, 9);
-		EngineLoop.Run(0.5f);
-		Assert.Equal(0.6f, water.material.GetTextureOffset("_MainTex").y, 3);
+		// The same offset per second at 30 frames per second.
+		for (int i = 0; i < 15; i++) {
+			EngineLoop.Step(1f / 30f);
+		}
+		Assert.Equal(0.6f, water.materials[1].GetTextureOffset("_MainTex").y, 3);
 		Near(new Vector3(-4, -0.01f, 9), shadow.transform.position);
 	}
 }

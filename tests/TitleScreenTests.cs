@@ -64,16 +64,19 @@ public class TitleScreenTests : EngineTest {
 	}
 
 	[Fact]
-	public void TermsPopupNoLongerShowsOnceAccepted () {
+	public void TermsPopupNoLongerShowsOnceAcceptedAndSpanishIsUsedWhenSaved () {
 		Start().accept.onClick.Invoke();
 		EngineLoop.Reset();
+		PlayerPrefs.SetString("LanguageSettings", "es");
 		TitleScene scene = Start();
 		Assert.True(scene.play.gameObject.activeInHierarchy);
 		Assert.False(scene.gui.TOUPopup.gameObject.activeSelf);
+		Assert.Equal("Jugar", scene.title.PlayButtonText.text);
+		Assert.Equal("WBB_FFA_Logo_2004x586_es", scene.title.imgLogo.sprite.name);
 	}
 
 	[Fact]
-	public void PrivacyPageFallsBackToTheLocalCopyOnceOnly () {
+	public void PrivacyPageFallsBackToTheLocalCopyOnceOnlyAndBackHidesIt () {
 		TitleScene scene = Start();
 		scene.privacy.onClick.Invoke();
 		UniWebView view = Object.FindObjectOfType<UniWebView>();
@@ -89,11 +92,16 @@ public class TitleScreenTests : EngineTest {
 		view.Load("file:///android_asset/missing.html");
 		EngineLoop.Run(0.2f);
 		Assert.Equal("file:///android_asset/missing.html", view.currentUrl);
+		scene.back.onClick.Invoke();
+		Assert.False(view.visible);
 	}
 
 	[Fact]
-	public void NoInternetPopupShowsOnlyForMoreGames () {
+	public void SettingsOpensItsStateAndNoInternetPopupShowsOnlyForMoreGames () {
 		TitleScene scene = Start();
+		scene.settings.onClick.Invoke();
+		EngineLoop.Run(0.1f);
+		Assert.Equal(GameState.State_Settings, GameController.Instance.currentGameState);
 		Assert.False(scene.gui.NoInternetPopup.gameObject.activeSelf);
 		scene.moreGames.onClick.Invoke();
 		EngineLoop.Run(0.1f);
