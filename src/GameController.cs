@@ -120,7 +120,7 @@ public class GameController : MonoBehaviour {
 	}
 
 	public bool IsTutorialEnabled() {
-		return PlayerPrefs.GetInt("TutorialEnabled", 1) == 1;
+		return PlayerPrefs.GetInt("TutorialEnabled", 0) == 1;
 	}
 
 	public void ToggleTutorial() {

@@ -46,7 +46,11 @@ public class Script_GUI_ToggleTutorial : MonoBehaviour
             toggleText.text = SmartLocalization.LanguageManager.Instance.GetTextValue("enableHints");
         }
         NumberOfChanges++; 
-        GameController.Instance.ToggleTutorial();
+        // OnEnable setting isOn to the saved value also lands here; only a change saves.
+        if(tempVar.isOn != GameController.Instance.IsTutorialEnabled())
+        {
+            GameController.Instance.ToggleTutorial();
+        }
 
   }
 }

@@ -7,7 +7,7 @@ using Xunit;
 public class TutorialTests : JudoSceneTest {
 
 	[Fact]
-	public void FirstPlayShowsTheHintsInTurnWhilePausedAndTheToggleTurnsThemOff() {
+	public void HintsShowOnTheFirstPlayAndLaterOnlyWhenTheToggleSwitchesThemOn() {
 		BuildRound();
 		GameController.Instance.UpdateGameState((int)GameState.State_GameIngame);
 		EngineLoop.Run(5f);
@@ -17,37 +17,51 @@ public class TutorialTests : JudoSceneTest {
 		Assert.True(GameController.Instance.GamePaused);
 		Assert.False(judo.gameCountdownOver);
 
-		tutorial.Complete();
+		Button panel = tutorial.disablableObject.GetComponent<Button>();
+		panel.onClick.Invoke();
 		EngineLoop.Run(0.3f);
 		Assert.Equal(LanguageManager.Instance.GetTextValue("Tutorial.Jiujitsu.Meter"), tutorial.tutorialText.text);
 		Assert.True(GameController.Instance.GamePaused);
-		tutorial.Complete();
+		panel.onClick.Invoke();
 		EngineLoop.Run(0.3f);
 		Assert.False(tutorial.disablableObject.activeSelf);
 		Assert.False(GameController.Instance.GamePaused);
-		Assert.Equal(1, PlayerPrefs.GetInt("FinishedTutorial1"));
 		EngineLoop.Run(3.1f);
 		Assert.NotNull(judo.currentChallengeGroup);
 
+		// Second start, nothing changed: no hints. Opening the toggle keeps the setting; a tap switches them on.
+		NewLoad();
+		StartRound();
+		Assert.False(tutorial.isShowingTutorial);
+		Assert.NotNull(judo.currentChallengeGroup);
+		Script_GUI_ToggleTutorial hints = OpenHintsToggle();
+		Assert.False(GameController.Instance.IsTutorialEnabled());
+		hints.GetComponent<Toggle>().isOn = true;
+		Assert.True(GameController.Instance.IsTutorialEnabled());
+		Assert.Equal(LanguageManager.Instance.GetTextValue("disableHints"), hints.toggleText.text);
+
+		// Third start: re-opening the toggle keeps the hints on, and they show.
+		NewLoad();
+		OpenHintsToggle();
+		Assert.True(GameController.Instance.IsTutorialEnabled());
+		StartRound();
+		Assert.True(tutorial.isShowingTutorial);
+	}
+
+	static void NewLoad() {
+		Application.LoadLevel(2);
+		EngineLoop.Step();
+	}
+
+	// The settings screen's hint toggle as a scene holds it, wired to the script.
+	Script_GUI_ToggleTutorial OpenHintsToggle() {
 		GameObject go = new GameObject("HintsToggle");
 		go.SetActive(false);
 		Toggle toggle = go.AddComponent<Toggle>();
-		toggle.isOn = true;
 		Script_GUI_ToggleTutorial hints = go.AddComponent<Script_GUI_ToggleTutorial>();
 		hints.toggleText = Make<TextMeshProUGUI>("Label", Vector3.zero, go.transform);
 		toggle.onValueChanged.AddListener(on => hints.ToggleTutorial());
 		go.SetActive(true);
-		toggle.isOn = false;
-		Assert.False(GameController.Instance.IsTutorialEnabled());
-		Assert.Equal(LanguageManager.Instance.GetTextValue("enableHints"), hints.toggleText.text);
-
-		Application.LoadLevel(2);
-		EngineLoop.Step();
-		BuildRound();
-		GameController.Instance.UpdateGameState((int)GameState.State_GameIngame);
-		EngineLoop.Run(3.1f);
-		Assert.False(tutorial.isShowingTutorial);
-		Assert.False(GameController.Instance.GamePaused);
-		Assert.NotNull(judo.currentChallengeGroup);
+		return hints;
 	}
 }

@@ -15,15 +15,25 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 
+	// A listener set in a prefab (the engine's persistent call): a component and its public method, copied by Instantiate.
+	[Serializable]
+	internal class PersistentCall
+	{
+		public Object target;
+		public string method;
+	}
+
 	[Serializable]
 	public class UnityEvent
 	{
 		List<UnityAction> calls = new List<UnityAction>();
+		[SerializeField] internal List<PersistentCall> persistentCalls = new List<PersistentCall>();
 
 		public void AddListener(UnityAction call) { calls.Add(call); }
 		public void RemoveListener(UnityAction call) { calls.Remove(call); }
 		public void Invoke()
 		{
+			foreach (PersistentCall p in persistentCalls.ToArray()) p.target.GetType().GetMethod(p.method).Invoke(p.target, null);
 			foreach (UnityAction call in calls.ToArray()) call();
 		}
 	}
