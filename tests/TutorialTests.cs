@@ -30,9 +30,9 @@ public class TutorialTests : JudoSceneTest {
 		Assert.NotNull(judo.currentChallengeGroup);
 
 		// Second start, nothing changed: no hints. Opening the toggle keeps the setting; a tap switches them on.
-		NewLoad();
+		NewStart();
 		StartRound();
-		Assert.False(tutorial.isShowingTutorial);
+		Assert.False(TutorialController.Instance.isShowingTutorial);
 		Assert.NotNull(judo.currentChallengeGroup);
 		Script_GUI_ToggleTutorial hints = OpenHintsToggle();
 		Assert.False(GameController.Instance.IsTutorialEnabled());
@@ -41,16 +41,17 @@ public class TutorialTests : JudoSceneTest {
 		Assert.Equal(LanguageManager.Instance.GetTextValue("disableHints"), hints.toggleText.text);
 
 		// Third start: re-opening the toggle keeps the hints on, and they show.
-		NewLoad();
+		NewStart();
 		OpenHintsToggle();
 		Assert.True(GameController.Instance.IsTutorialEnabled());
 		StartRound();
-		Assert.True(tutorial.isShowingTutorial);
+		Assert.True(TutorialController.Instance.isShowingTutorial);
 	}
 
-	static void NewLoad() {
-		Application.LoadLevel(2);
-		EngineLoop.Step();
+	// The player closes the app and starts it again.
+	static void NewStart() {
+		Application.Quit();
+		EngineLoop.Reset();
 	}
 
 	// The settings screen's hint toggle as a scene holds it, wired to the script.
