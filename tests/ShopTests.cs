@@ -29,23 +29,16 @@ public class ShopTests : EngineTest {
 		return Make<T>(name, Vector3.zero, parent);
 	}
 
-	static ItemScript Item(ItemData data, Transform parent) {
-		ItemScript item = UI<Image>("Item" + data.itemId, parent).gameObject.AddComponent<ItemScript>();
-		item.SpriteItemBackground = item.GetComponent<Image>();
+	// The items screen's template row (inactive); the shop screen copies it for each item.
+	static ItemScript Row(Transform parent) {
+		ItemScript item = UI<Button>("ItemRow", parent).gameObject.AddComponent<ItemScript>();
 		item.ItemNameValue = UI<TextMeshProUGUI>("Name", item.transform);
 		item.ItemDescriptionValue = UI<TextMeshProUGUI>("Description", item.transform);
 		item.SpriteItemBought = UI<Image>("Bought", item.transform);
 		item.SpriteItemBoughtInactive = UI<Image>("BoughtInactive", item.transform);
 		item.ItemPriceGroup = UI<Image>("PriceGroup", item.transform).transform;
 		item.ItemPriceValue = UI<TextMeshProUGUI>("Price", item.ItemPriceGroup);
-		Button button = item.gameObject.AddComponent<Button>();
-		button.onClick.AddListener(item.PlaySoundClick);
-		button.onClick.AddListener(item.BuyItem);
-		item.ItemId = data.itemId;
-		item.SetItemName(data.itemName);
-		item.SetItemDescription(data.itemDescription);
-		item.SetItemPrice(ShopController.Instance.GetItemPrice(data.priceType).ToString());
-		item.Refresh();
+		item.gameObject.SetActive(false);
 		return item;
 	}
 
@@ -65,79 +58,85 @@ public class ShopTests : EngineTest {
 	}
 
 	[Fact]
-	public void ShopShowsGroupItemsTogglesOwnedOnesSpendsCoinsAndDecoratesJiujitsu() {
-		SetUser(1500, 0, new[] { 101, 102, 103 }, new[] { 101, 103 });
+	public void ShopFillsItsScreensFromTheGameDataAndSellsOnlyWhatThePlayerCanBuy() {
+		SetUser(900, 0, new[] { 101, 102 }, new[] { 101 });
 		User.ListOfGamesPlayed.Add(new GamePlayed(1, 700, false));
 		new SavingUserData().SaveUserData();
 		SetUser(0, 0, new int[0], new int[0]);
 
 		Make<PlayerController>("PlayerController", Vector3.zero);
-		Make<SystemAudioController>("SystemAudio", Vector3.zero).clips.Add(new AudioClip { name = "ButtonClick" });
 		GUI_Controller gui = UI<Canvas>("Canvas", null).gameObject.AddComponent<GUI_Controller>();
 		Transform groups = UI<Image>("ShopGroups", gui.transform).transform;
 		Transform items = UI<Image>("ShopItems", gui.transform).transform;
-		Transform modal = UI<Image>("PurchaseWindow", items).transform;
 		groups.gameObject.SetActive(false);
+		items.gameObject.SetActive(false);
+		Transform modal = UI<Image>("PurchaseWindow", items).transform;
 		modal.gameObject.SetActive(false);
 		gui.GUIGroups.Add(new GUIGroup { gameState = GameState.State_Title, root = groups.gameObject });
 		gui.GUIGroups.Add(new GUIGroup { gameState = GameState.State_ShopItems, root = items.gameObject, guiModalWindow = modal });
-		Script_GUI_TotalCoins coins = UI<TextMeshProUGUI>("TotalCoins", groups).gameObject.AddComponent<Script_GUI_TotalCoins>();
-		coins.totalCoins = coins.GetComponent<TextMeshProUGUI>();
 		ShopGroupScript group = UI<Button>("Group1", groups).gameObject.AddComponent<ShopGroupScript>();
-		group.shopGroupIcon = UI<Image>("Icon", group.transform);
 		group.groupName = UI<TextMeshProUGUI>("Name", group.transform);
 		group.purchasedItems = UI<TextMeshProUGUI>("Purchased", group.transform);
-		group.GetComponent<Button>().onClick.AddListener(group.PlaySoundClick);
+		group.groupId = 1;
 		group.GetComponent<Button>().onClick.AddListener(group.SelectGroup);
+		groups.gameObject.AddComponent<ShopScreenScript>().shopGroups.Add(group);
+		ShopScreenScript screen = items.gameObject.AddComponent<ShopScreenScript>();
+		screen.itemSeparator = UI<Text>("Separator", items).gameObject.AddComponent<ItemSeparator>();
+		screen.itemSeparator.GameNameValue = screen.itemSeparator.GetComponent<Text>();
+		Transform list = UI<Image>("List", items).transform;
+		screen.itemRow = Row(list);
+		Script_GUI_TotalCoins coins = UI<TextMeshProUGUI>("TotalCoins", items).gameObject.AddComponent<Script_GUI_TotalCoins>();
+		coins.totalCoins = coins.GetComponent<TextMeshProUGUI>();
 		Button buy = UI<Button>("Buy", modal);
-		buy.onClick.AddListener(() => ShopController.Instance.UpdateUserCoins(ShopController.Instance.GetCurrentItemId()));
-		buy.onClick.AddListener(coins.UpdateGUIElements);
-		GameDataController data = GameDataController.Instance;
+		buy.onClick.AddListener(screen.BuyCurrentItem);
+		Button cancel = UI<Button>("Cancel", modal);
+		cancel.onClick.AddListener(screen.ClosePurchaseWindow);
 		ShopController shop = ShopController.Instance;
-		EngineLoop.Step();
+		EngineLoop.Run(0.1f);
 
 		GameController.Instance.UpdateGameState(0);
-		Assert.Equal("1500", coins.totalCoins.text);
-		group.SetGroupId(1);
-		group.SetGroupName(data.GetGameByGameId(1).gameName);
-		group.SetCountOfPurchasedItems(User.ListOfItemsPurchased.Count);
 		Assert.Equal("Jiu-jitsu", group.groupName.text);
-		Assert.Equal("3", group.purchasedItems.text);
+		Assert.Equal("2", group.purchasedItems.text);
 		Tap(group);
-		Assert.Equal(GameState.State_ShopItems, GameController.Instance.currentGameState);
-		Assert.True(items.gameObject.activeSelf);
-		Assert.False(groups.gameObject.activeSelf);
+		Assert.Equal("Jiu-jitsu", screen.itemSeparator.GameNameValue.text);
+		Dictionary<int, ItemScript> rows = new Dictionary<int, ItemScript>();
+		foreach (ItemScript row in list.GetComponentsInChildren<ItemScript>()) rows.Add(row.ItemId, row);
+		Assert.Equal(new[] { 101, 102, 103, 104, 105 }, rows.Keys);
+		Assert.Equal("Falling Leaves", rows[101].ItemNameValue.text);
+		Assert.Equal("The bear in black and white.", rows[103].ItemDescriptionValue.text);
+		Assert.Equal("1000", rows[104].ItemPriceValue.text);
+		Assert.False(rows[102].ItemPriceGroup.gameObject.activeSelf);
+		Assert.True(rows[103].ItemPriceGroup.gameObject.activeSelf);
+		Assert.Equal("900", coins.totalCoins.text);
 
-		Dictionary<int, ItemScript> shown = new Dictionary<int, ItemScript>();
-		foreach (ItemData itemData in data.GetListOfItems().FindAll(x => x.itemGameId == shop.GetCurrentGroupId())) {
-			shown[itemData.itemId] = Item(itemData, items);
-		}
-		Assert.Equal(5, shown.Count);
-		Assert.Equal("Falling Leaves", shown[101].ItemNameValue.text);
-		Assert.False(shown[101].ItemPriceGroup.gameObject.activeSelf);
-		Assert.True(shown[101].SpriteItemBought.gameObject.activeSelf);
-		Assert.True(shown[102].SpriteItemBoughtInactive.gameObject.activeSelf);
-		Assert.True(shown[104].ItemPriceGroup.gameObject.activeSelf);
-		Assert.Equal("1000", shown[104].ItemPriceValue.text);
-		Assert.False(shop.IsLocked(PriceType.Gold, User.ListOfGamesPlayed[0].Highscore));
-		Assert.True(shop.IsLocked(PriceType.Platinum, User.ListOfGamesPlayed[0].Highscore));
-
-		Tap(shown[101]);
-		Assert.True(shown[101].SpriteItemBoughtInactive.gameObject.activeSelf);
-		Assert.False(shown[101].SpriteItemBought.gameObject.activeSelf);
-		Assert.DoesNotContain(Saved().ListOfItemsActive, x => x.ItemId == 101);
-		Tap(shown[101]);
-		Assert.True(shown[101].SpriteItemBought.gameObject.activeSelf);
-		Assert.Contains(Saved().ListOfItemsActive, x => x.ItemId == 101);
-		Assert.False(modal.gameObject.activeSelf);
-
-		Tap(shown[104]);
+		// 104 costs 1000; Cancel and a refused Buy change nothing and close the window.
+		Tap(rows[104]);
 		Assert.True(modal.gameObject.activeSelf);
-		Assert.Equal(104, shop.GetCurrentItemId());
 		Tap(buy);
-		Assert.Equal(500, User.coinsEarned);
-		Assert.Equal("500", coins.totalCoins.text);
-		Assert.Equal(500, Saved().coinsEarned);
+		Tap(rows[103]);
+		Tap(cancel);
+		Assert.False(modal.gameObject.activeSelf);
+		Assert.Equal(900, Saved().coinsEarned);
+		Assert.Equal(new[] { 101, 102 }, User.ListOfItemsPurchased.ConvertAll(x => x.ItemId));
+
+		Tap(rows[103]);
+		Tap(buy);
+		Assert.False(modal.gameObject.activeSelf);
+		Assert.Equal("400", coins.totalCoins.text);
+		Assert.Equal(400, Saved().coinsEarned);
+		Assert.Equal(new[] { 101, 102, 103 }, Array.ConvertAll(Saved().ListOfItemsPurchased, x => x.ItemId));
+		Assert.False(rows[103].ItemPriceGroup.gameObject.activeSelf);
+		Tap(rows[103]);
+		Assert.True(rows[103].SpriteItemBought.gameObject.activeSelf);
+
+		// Platinum unlocks at a best score of 1000: refused even with the coins.
+		User.coinsEarned = 2500;
+		Tap(rows[105]);
+		Tap(buy);
+		Assert.Equal(2500, User.coinsEarned);
+		Assert.False(shop.IsPurchased(105));
+		GameController.Instance.UpdateGameState(0);
+		Assert.Equal("3", group.purchasedItems.text);
 
 		GameController.Instance.SetCurrentGame(1);
 		Application.LoadLevel(2);
@@ -147,7 +146,6 @@ public class ShopTests : EngineTest {
 		Assert.False(judo.throwingStars.gameObject.activeSelf);
 		Assert.Equal(0f, judo.Icebear.material.GetFloat("_Saturation"));
 		Assert.False(judo.SmallAnimals.gameObject.activeSelf);
-		Assert.False(judo.LargeAnimals.gameObject.activeSelf);
 	}
 
 	[Fact]
