@@ -94,11 +94,18 @@ public class GameController : MonoBehaviour {
 	}
 
 	/// <summary>
+	/// In a lobby, keeps the score on the local player and sends it and the finish to the others.
 	/// Records the round for the current game, keeping its best score, adds the score to the coins
 	/// and saves.
 	/// </summary>
 	public void MiniGameEnded(int score, int bonus) {
 		GlitchDebug.Log("Mini-game ended, score " + score + ", bonus " + bonus, "GUI");
+		if (MultiplayerConnector.IsInstantiated() && MultiplayerConnector.Instance.someoneHasConnected) {
+			PlayerController.Instance.currentPlayer.currentScore = score;
+			PlayerController.Instance.currentPlayer.currentTournamenetScore += score;
+			MultiplayerConnector.Instance.SendScore(score);
+			MultiplayerConnector.Instance.SetPlayerFinished();
+		}
 		GamePlayed played = User.ListOfGamesPlayed.Find(x => x.GameId == currentGame.gameId);
 		if (played == null) {
 			User.ListOfGamesPlayed.Add(new GamePlayed(currentGame.gameId, score, true));

@@ -40,6 +40,10 @@ public class MultiplayerConnector : MonoBehaviour {
 		}
 	}
 
+	public static bool IsInstantiated() {
+		return _instance != null;
+	}
+
 	//Initializing
 	void Awake() {
 		if (_instance == null || _instance == this)
@@ -276,6 +280,8 @@ public class MultiplayerConnector : MonoBehaviour {
                     PlayerController.Instance.InstantiatePlayer(false, otherGuid);
                 }
                 SendPlayerList ();
+                if (isConnected)
+                    SendCommand(WBBCommands.statusConnected, string.Empty + GameController.Instance.randomSeed);
 			}
 
 			break;

@@ -114,12 +114,9 @@ public class LobbyTests : IDisposable {
 		}
 	}
 
-	// The host's lobby, joined by a friend typing the code in lower case; both know games 1 and 2.
+	// The host's lobby, joined by a friend typing the code in lower case.
 	Peer[] Pair() {
 		Peer h = NewPeer(master.Port), c = NewPeer(master.Port);
-		foreach (Peer p in new[] { h, c }) {
-			p.Call("UnityEngine.JsonUtility", "FromJsonOverwrite", "{\"ListOfGames\": [{\"gameId\": 1}, {\"gameId\": 2}], \"FontStyles\": []}", (object)p.Add("GameDataController"));
-		}
 		string code = h.Lobby.Host();
 		Assert.Matches("^[A-Z1-9]{5}$", code);
 		Until(() => h.Lobby.hostSucceeded, h);
@@ -128,8 +125,13 @@ public class LobbyTests : IDisposable {
 		return new[] { h, c };
 	}
 
+	// The peer shows both rounds (host 7, first friend 42; round and tournament score) as finished.
+	static bool RoundShown(Peer p) {
+		return p.Players.ListOfPlayers[0].Serialize().EndsWith(",7,7") && p.Players.ListOfPlayers[1].Serialize().EndsWith(",42,42") && p.Lobby.playerFinished[0] && p.Lobby.playerFinished[1];
+	}
+
 	[Fact]
-	public void FriendJoinsWithTheCodeAndTheLobbyPassesSeedPlayersReadyGameScoreAndList() {
+	public void FriendsJoinWithTheCodeAndTheLobbyPassesSeedPlayersReadyGameRoundEndsAndList() {
 		Peer[] pair = Pair();
 		Peer h = pair[0], c = pair[1];
 		dynamic hostGame = h.Get("GameController", "Instance"), clientGame = c.Get("GameController", "Instance");
@@ -139,22 +141,29 @@ public class LobbyTests : IDisposable {
 		Assert.True(!c.Players.ListOfPlayers[0].local && c.Players.ListOfPlayers[1].local);
 		Assert.Equal(1, (int)c.Players.currentPlayer.playerId);
 
+		Peer late = NewPeer(master.Port);
+		late.Lobby.Join((string)h.Lobby.lobby);
+		Until(() => late.Lobby.seedAccepted && late.Players.ListOfPlayers.Count == 3, h, c, late);
+		Assert.Equal((int)hostGame.randomSeed, (int)late.Get("GameController", "Instance").randomSeed);
+
 		c.Lobby.SetPlayerReady();
-		Until(() => h.Lobby.playerIsReady[1], h, c);
+		Until(() => h.Lobby.playerIsReady[1], h, c, late);
 
 		h.Lobby.StartGame(1);
-		Until(() => (int)clientGame.currentGameState == 2, h, c);
+		Until(() => (int)clientGame.currentGameState == 2, h, c, late);
 		Assert.Equal(1, (int)clientGame.currentGame.gameId);
 
-		c.Lobby.SendScore(42);
-		Until(() => h.Players.ListOfPlayers[1].currentScore == 42 && c.Players.ListOfPlayers[1].currentTournamenetScore == 42, h, c);
+		hostGame.SetCurrentGame(1);
+		hostGame.MiniGameEnded(7, 0);
+		clientGame.MiniGameEnded(42, 0);
+		Until(() => RoundShown(h) && RoundShown(c) && RoundShown(late), h, c, late);
 
 		h.Lobby.SendTournamentGameList(new List<int> { 2, 1 });
-		Until(() => clientGame.tournamentList.Count == 2, h, c);
+		Until(() => clientGame.tournamentList.Count == 2, h, c, late);
 		Assert.Equal(new List<int> { 2, 1 }, (List<int>)clientGame.tournamentList);
 
 		h.Lobby.Disconnect();
-		Until(() => c.Gui.DisconnectPopup.gameObject.activeSelf, h, c);
+		Until(() => c.Gui.DisconnectPopup.gameObject.activeSelf, h, c, late);
 		Assert.Equal("Disconnected", c.Get("Daltara.MS.MasterServerLobbyConnector", "Instance").state.ToString());
 	}
 
