@@ -95,8 +95,8 @@ public class GameController : MonoBehaviour {
 
 	/// <summary>
 	/// In a lobby, keeps the score on the local player and sends it and the finish to the others.
-	/// Records the round for the current game, keeping its best score, adds the score to the coins
-	/// and saves.
+	/// Records the round for the current game, keeping its best score, reports it to the game's
+	/// leaderboard, adds the score to the coins and saves.
 	/// </summary>
 	public void MiniGameEnded(int score, int bonus) {
 		GlitchDebug.Log("Mini-game ended, score " + score + ", bonus " + bonus, "GUI");
