@@ -28,16 +28,17 @@ public class Challenge : MonoBehaviour {
 		}
 	}
 
-	// Moves the progress forward to the touch's projection on the path when it is close to the path and
-	// not far ahead of the progress; a touch near the end completes it.
+	// Moves the progress forward to the touch's projection on the path when it is close to the path; the
+	// swipe begins only with a touch near the start, after that any touch further along counts, whatever
+	// the frame rate. A touch near the end completes it.
 	void Follow (Vector3 screenPoint) {
 		Vector2 touch = Camera.main.ScreenToWorldPoint(screenPoint);
 		Vector2 start = startPoint.position;
 		Vector2 path = (Vector2)endPoint.position - start;
 		float reach = JudoControl.instance.maxTouchDistance;
 		float t = Mathf.Clamp01(Vector3.Dot(touch - start, path) / path.sqrMagnitude);
-		if (t > progress && (t - progress) * path.magnitude <= reach && Vector2.Distance(touch, start + path * t) <= reach) {
-			progress = Vector2.Distance(touch, endPoint.position) <= reach ? 1f : t;
+		if ((progress > 0f ? t > progress : t * path.magnitude <= reach) && Vector2.Distance(touch, start + path * t) <= reach) {
+			progress = Vector2.Distance(touch, endPoint.position) <= reach ? 1f : Mathf.Max(t, Mathf.Epsilon);
 		}
 	}
 

@@ -27,6 +27,7 @@ public class ShopScreenScript : MonoBehaviour {
 
 	void ShowItems(int gameId)
 	{
+		GameDataController.Instance.UpdateShopData();
 		itemSeparator.SetGameName(GameDataController.Instance.GetGameByGameId(gameId).gameName);
 		foreach (ItemScript row in itemRows)
 		{

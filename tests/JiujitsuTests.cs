@@ -86,9 +86,9 @@ public abstract class JudoSceneTest : EngineTest {
 	}
 
 	// Holds a finger (or the mouse) frame by frame along the shown path from a fraction of it up to another, offset upwards.
-	protected static void Drag(Challenge c, float upTo, float offset = 0f, bool mouse = false, float from = 0f) {
-		for (int i = 0; i <= 10; i++) {
-			Vector3 p = Vector3.Lerp(c.startPoint.position, c.endPoint.position, from + (upTo - from) * i / 10f) + Vector3.up * offset;
+	protected static void Drag(Challenge c, float upTo, float offset = 0f, bool mouse = false, float from = 0f, int frames = 10) {
+		for (int i = 0; i <= frames; i++) {
+			Vector3 p = Vector3.Lerp(c.startPoint.position, c.endPoint.position, from + (upTo - from) * i / frames) + Vector3.up * offset;
 			Vector2 screen = new Vector2(p.x, p.y) * (Screen.height / 10f) + new Vector2(Screen.width / 2f, Screen.height / 2f);
 			if (mouse) {
 				Input.SetMouse(screen, true);
@@ -166,11 +166,15 @@ public class JiujitsuTests : JudoSceneTest {
 	[Fact]
 	public void OnlyASwipeAlongThePathFromItsStartMakesProgressAndLiftingResetsIt() {
 		StartRound();
+		judo.maxTouchDistance = 0.35f;
 		Challenge c = judo.currentChallengeGroup.challenges[0];
 		Drag(c, 1f, 1f);
 		Assert.Equal(0f, c.progress);
 		Lift();
 		Drag(c, 1f, 0f, false, 1f);
+		Assert.Equal(0f, c.progress);
+		Lift();
+		Drag(c, 1f, 0f, false, 0.5f);
 		Assert.Equal(0f, c.progress);
 		Lift();
 		Drag(c, 0f, 0f, false, 1f);
@@ -186,7 +190,8 @@ public class JiujitsuTests : JudoSceneTest {
 		EngineLoop.Run(0.6f);
 		Assert.False(swipeSound.isPlaying);
 		Assert.Equal("0", gui.scoreText.text);
-		Drag(c, 0.9f);
+		// A steady swipe drawn at 30 frames a second: 0.4 a frame, more than the reach.
+		Drag(c, 0.9f, 0f, false, 0f, 5);
 		Assert.Equal(1f, c.progress);
 	}
 

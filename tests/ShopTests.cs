@@ -57,6 +57,50 @@ public class ShopTests : EngineTest {
 		c.GetComponent<Button>().onClick.Invoke();
 	}
 
+	// The title's shop screens as the scene holds them: the groups screen (state 0) with group 1, and the
+	// items screen with its template row and purchase window; the PlayerController loads the saved user.
+	ShopGroupScript group;
+	ShopScreenScript screen;
+	Transform list, modal;
+	Script_GUI_TotalCoins coins;
+	Button buy, cancel;
+
+	void BuildShop() {
+		Make<PlayerController>("PlayerController", Vector3.zero);
+		GUI_Controller gui = UI<Canvas>("Canvas", null).gameObject.AddComponent<GUI_Controller>();
+		Transform groups = UI<Image>("ShopGroups", gui.transform).transform;
+		Transform items = UI<Image>("ShopItems", gui.transform).transform;
+		groups.gameObject.SetActive(false);
+		items.gameObject.SetActive(false);
+		modal = UI<Image>("PurchaseWindow", items).transform;
+		modal.gameObject.SetActive(false);
+		gui.GUIGroups.Add(new GUIGroup { gameState = GameState.State_Title, root = groups.gameObject });
+		gui.GUIGroups.Add(new GUIGroup { gameState = GameState.State_ShopItems, root = items.gameObject, guiModalWindow = modal });
+		group = UI<Button>("Group1", groups).gameObject.AddComponent<ShopGroupScript>();
+		group.groupName = UI<TextMeshProUGUI>("Name", group.transform);
+		group.purchasedItems = UI<TextMeshProUGUI>("Purchased", group.transform);
+		group.groupId = 1;
+		group.GetComponent<Button>().onClick.AddListener(group.SelectGroup);
+		groups.gameObject.AddComponent<ShopScreenScript>().shopGroups.Add(group);
+		screen = items.gameObject.AddComponent<ShopScreenScript>();
+		screen.itemSeparator = UI<Text>("Separator", items).gameObject.AddComponent<ItemSeparator>();
+		screen.itemSeparator.GameNameValue = screen.itemSeparator.GetComponent<Text>();
+		list = UI<Image>("List", items).transform;
+		screen.itemRow = Row(list);
+		coins = UI<TextMeshProUGUI>("TotalCoins", items).gameObject.AddComponent<Script_GUI_TotalCoins>();
+		coins.totalCoins = coins.GetComponent<TextMeshProUGUI>();
+		buy = UI<Button>("Buy", modal);
+		buy.onClick.AddListener(screen.BuyCurrentItem);
+		cancel = UI<Button>("Cancel", modal);
+		cancel.onClick.AddListener(screen.ClosePurchaseWindow);
+	}
+
+	static Dictionary<int, ItemScript> Rows(Transform list) {
+		Dictionary<int, ItemScript> rows = new Dictionary<int, ItemScript>();
+		foreach (ItemScript row in list.GetComponentsInChildren<ItemScript>()) rows.Add(row.ItemId, row);
+		return rows;
+	}
+
 	[Fact]
 	public void ShopFillsItsScreensFromTheGameDataAndSellsOnlyWhatThePlayerCanBuy() {
 		SetUser(900, 0, new[] { 101, 102 }, new[] { 101 });
@@ -64,33 +108,7 @@ public class ShopTests : EngineTest {
 		new SavingUserData().SaveUserData();
 		SetUser(0, 0, new int[0], new int[0]);
 
-		Make<PlayerController>("PlayerController", Vector3.zero);
-		GUI_Controller gui = UI<Canvas>("Canvas", null).gameObject.AddComponent<GUI_Controller>();
-		Transform groups = UI<Image>("ShopGroups", gui.transform).transform;
-		Transform items = UI<Image>("ShopItems", gui.transform).transform;
-		groups.gameObject.SetActive(false);
-		items.gameObject.SetActive(false);
-		Transform modal = UI<Image>("PurchaseWindow", items).transform;
-		modal.gameObject.SetActive(false);
-		gui.GUIGroups.Add(new GUIGroup { gameState = GameState.State_Title, root = groups.gameObject });
-		gui.GUIGroups.Add(new GUIGroup { gameState = GameState.State_ShopItems, root = items.gameObject, guiModalWindow = modal });
-		ShopGroupScript group = UI<Button>("Group1", groups).gameObject.AddComponent<ShopGroupScript>();
-		group.groupName = UI<TextMeshProUGUI>("Name", group.transform);
-		group.purchasedItems = UI<TextMeshProUGUI>("Purchased", group.transform);
-		group.groupId = 1;
-		group.GetComponent<Button>().onClick.AddListener(group.SelectGroup);
-		groups.gameObject.AddComponent<ShopScreenScript>().shopGroups.Add(group);
-		ShopScreenScript screen = items.gameObject.AddComponent<ShopScreenScript>();
-		screen.itemSeparator = UI<Text>("Separator", items).gameObject.AddComponent<ItemSeparator>();
-		screen.itemSeparator.GameNameValue = screen.itemSeparator.GetComponent<Text>();
-		Transform list = UI<Image>("List", items).transform;
-		screen.itemRow = Row(list);
-		Script_GUI_TotalCoins coins = UI<TextMeshProUGUI>("TotalCoins", items).gameObject.AddComponent<Script_GUI_TotalCoins>();
-		coins.totalCoins = coins.GetComponent<TextMeshProUGUI>();
-		Button buy = UI<Button>("Buy", modal);
-		buy.onClick.AddListener(screen.BuyCurrentItem);
-		Button cancel = UI<Button>("Cancel", modal);
-		cancel.onClick.AddListener(screen.ClosePurchaseWindow);
+		BuildShop();
 		ShopController shop = ShopController.Instance;
 		EngineLoop.Run(0.1f);
 
@@ -99,8 +117,7 @@ public class ShopTests : EngineTest {
 		Assert.Equal("2", group.purchasedItems.text);
 		Tap(group);
 		Assert.Equal("Jiu-jitsu", screen.itemSeparator.GameNameValue.text);
-		Dictionary<int, ItemScript> rows = new Dictionary<int, ItemScript>();
-		foreach (ItemScript row in list.GetComponentsInChildren<ItemScript>()) rows.Add(row.ItemId, row);
+		Dictionary<int, ItemScript> rows = Rows(list);
 		Assert.Equal(new[] { 101, 102, 103, 104, 105 }, rows.Keys);
 		Assert.Equal("Falling Leaves", rows[101].ItemNameValue.text);
 		Assert.Equal("The bear in black and white.", rows[103].ItemDescriptionValue.text);
@@ -146,6 +163,26 @@ public class ShopTests : EngineTest {
 		Assert.False(judo.throwingStars.gameObject.activeSelf);
 		Assert.Equal(0f, judo.Icebear.material.GetFloat("_Saturation"));
 		Assert.False(judo.SmallAnimals.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void AnItemEquippedBeforeARestartShowsEquippedAndATapUnequipsIt() {
+		SetUser(0, 0, new[] { 101 }, new[] { 101 });
+		Make<PlayerController>("PlayerController", Vector3.zero).SaveUserDataToDevice();
+		Application.Quit();
+		EngineLoop.Reset();
+		SetUser(0, 0, new int[0], new int[0]);
+
+		BuildShop();
+		EngineLoop.Step();
+		GameController.Instance.UpdateGameState(0);
+		Tap(group);
+		ItemScript row = Rows(list)[101];
+		Assert.True(row.SpriteItemBought.gameObject.activeSelf);
+		Assert.False(row.SpriteItemBoughtInactive.gameObject.activeSelf);
+		Tap(row);
+		Assert.True(row.SpriteItemBoughtInactive.gameObject.activeSelf);
+		Assert.Empty(Saved().ListOfItemsActive);
 	}
 
 	[Fact]
