@@ -126,9 +126,9 @@ public class AchievementsManager {
 	public static void PancakeGreatCatch()
 	{
 		pancakesCatchCounter ++;
-		// Reports when the count has risen by more than 50 since the last report, or has passed
-		// the target of 100; 51 catches report 51%.
-		if(pancakesCatchCounter - pancakesFlipLastReport > jiuJitsuSecondMoveMax || pancakesCatchCounter > pancakesCatchMax)
+		// Reports when the count has risen by more than 50 since the last report, or has reached
+		// the target of 100; 51 catches report 51%, and the 100th reports 100%.
+		if(pancakesCatchCounter - pancakesFlipLastReport > jiuJitsuSecondMoveMax || pancakesCatchCounter >= pancakesCatchMax)
 		{
 			pancakesFlipLastReport = pancakesCatchCounter;
 			ReportAchievement(AchievementPancakeCatch, pancakesCatchCounter/ (float)pancakesCatchMax, true);

@@ -22,7 +22,8 @@ public class ButtonRespondToEscape : MonoBehaviour {
 	ButtonRespondToEscape[] list;
 
 	/// <summary>
-	/// An override button turns Escape handling back on for the others when it is shown.
+	/// An override button turns Escape handling off for the others while it is shown, and back on
+	/// when it is hidden.
 	/// </summary>
 	void OnEnable()
 	{
@@ -33,7 +34,7 @@ public class ButtonRespondToEscape : MonoBehaviour {
 			{
 				if(respond != this)
 				{
-					respond.isEnabled = true;
+					respond.isEnabled = false;
 				}
 			}
 		}
@@ -48,7 +49,7 @@ public class ButtonRespondToEscape : MonoBehaviour {
 			{
 				if(respond != this)
 				{
-					respond.isEnabled = false;
+					respond.isEnabled = true;
 				}
 			}
 		}

@@ -131,7 +131,8 @@ public class FreewheelController : MonoBehaviour {
 				GlitchDebug.Log("FREEWHEEL: SHOW ADS, queueing", "FREEWHEEL");
 				UpsightController.Instance.queueFreewheel = true;
 			}
-			else
+			// A slot the SDK cannot play yet is kept, and sound is left as it is, for a later call.
+			else if (FreeWheel.IsReadyToPlayAds())
 			{
 				GlitchDebug.Log("FREEWHEEL: SHOW ADS, playing", "FREEWHEEL");
 				// Sound is muted only if it was on, and queueUnMute records that so the end
@@ -144,10 +145,7 @@ public class FreewheelController : MonoBehaviour {
 				playWhenReady = false;
 				// Cleared before showing so a second ShowAds call cannot play the same slot twice.
 				videoReady = false;
-				if (FreeWheel.IsReadyToPlayAds())
-				{
-					FreeWheel.ShowAds();
-				}
+				FreeWheel.ShowAds();
 			}
 		}
 		else
@@ -228,6 +226,9 @@ public class FreewheelController : MonoBehaviour {
 					canvas.enabled = true;
 				}
 			}
+			// Each list is restored once; a later failed request must not turn them on again.
+			disabledCameraList = null;
+			disabledCanvasList = null;
 			playingVideo = false;
 			startedVideo = false;
 			videoReady = false;

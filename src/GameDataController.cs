@@ -223,7 +223,7 @@ public class GameDataController : MonoBehaviour {
 
                 // Load all fonts
                 fonts = fontBundle.LoadAllAssets<TextMeshProFont>();
-                if (fonts != null) {
+                if (fonts != null && fonts.Length > 0) {
                     GlitchDebug.Log("Fonts loaded from file!", "warning");
                 }
                 else       // delete fonts file if anything goes wrong with it

@@ -100,7 +100,7 @@ public class JudoMatchSettings : MonoBehaviour {
         {
             int cycles = 0;
             // Prevent an infinite loop that will crash on low memory phones
-            while ((AlreadyShowedChallenge(chGrp) || (animationID >= 0 && AreChallengesEqual(chGrp, animCGs[animationID]))) && cycles < 10)
+            while ((AlreadyShowedChallenge(chGrp) || (animationID >= 0 && animationID < animCGs.Count && AreChallengesEqual(chGrp, animCGs[animationID]))) && cycles < 10)
             {
                 cycles ++;
                 int idx = Random.Range(0, challenges.Count);

@@ -12,7 +12,7 @@ public class MiniGameEvents : MonoBehaviour
     private void OnEnable()
     {
         miniGameControl = GetComponent<MiniGameControl>();
-        // With no MiniGameControl nothing is subscribed, yet OnDisable still tries to unsubscribe.
+        // With no MiniGameControl nothing is subscribed, and OnDisable removes nothing either.
         if(miniGameControl)
         {
             GlitchDebug.Log("********************************** AddedEvents", "GUI");
@@ -27,17 +27,17 @@ public class MiniGameEvents : MonoBehaviour
         GlitchDebug.Log("********************************** RemovedEvents", "GUI");
         // Each handler is removed only while its singleton still exists, so touching Instance
         // during teardown cannot create a new one.
-        if(EventController.IsInstantiated() && GameController.IsInstantiated())
+        if(miniGameControl && EventController.IsInstantiated() && GameController.IsInstantiated())
         {
             EventController.Instance.OnMiniGameFinished -= GameController.Instance.MiniGameEnded;
         }
         
-        if(EventController.IsInstantiated())
+        if(miniGameControl && EventController.IsInstantiated())
         {
             EventController.Instance.OnMiniGamePaused -= miniGameControl.PauseMiniGame;
         }
         
-        if(EventController.IsInstantiated())
+        if(miniGameControl && EventController.IsInstantiated())
         {
             EventController.Instance.OnMiniGameStarted -= miniGameControl.StartMiniGame;
         }

@@ -59,11 +59,6 @@ public class MultiplayerConnector : MonoBehaviour {
 		}
 		else
 		{
-			if(MasterServerLobbyConnector.Instance!=null)
-			{
-				Destroy(MasterServerLobbyConnector.Instance.gameObject);
-			}
-			
 			Destroy(gameObject);
 		}
 
@@ -80,6 +75,11 @@ public class MultiplayerConnector : MonoBehaviour {
 
     void OnDestroy()
 	{
+		// Only the live controller tears down the shared lobby connector, and only while it exists.
+		if(_instance != this || MasterServerLobbyConnector.Instance == null)
+		{
+			return;
+		}
 		MasterServerLobbyConnector.Instance.OnConnectionChanged -= connectionChanged;
 		MasterServerLobbyConnector.Instance.OnReceiveData -= receiveData;
 		MasterServerLobbyConnector.Instance.Disconnect(true);

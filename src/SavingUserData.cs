@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System;
 
@@ -13,7 +14,7 @@ public class SavingUserData
     public HelperSerialization _instance = new HelperSerialization();
 
     //PRIVATE FIELDS
-    BinaryFormatter format = new BinaryFormatter();
+    BinaryFormatter format = new BinaryFormatter { Binder = new UserDataBinder() };
 
     //PROPERTIES
     private string FileFullPath
@@ -99,5 +100,22 @@ public class SavingUserData
         public GamePlayed[] ListOfGamesPlayed;
         public int coinsEarned;
         public int tournamentHighscore;
+    }
+
+    // Reads back only the types that SaveUserData writes; any other type in the file fails the
+    // load, which then deletes the file.
+    class UserDataBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            foreach (Type type in new Type[] { typeof(HelperSerialization), typeof(GamePlayed), typeof(ItemPurchased) })
+            {
+                if (type.FullName == typeName)
+                {
+                    return type;
+                }
+            }
+            throw new SerializationException("Unexpected type in user data: " + typeName);
+        }
     }
 }

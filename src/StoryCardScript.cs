@@ -29,6 +29,9 @@ public class StoryCardScript : MonoBehaviour {
 
     public void BeginStory () {
 
+        // Cleared so that a replayed story can end again.
+        storyHasEnded = false;
+
         // Only one auto-advance timer is live at a time, so a replayed story cannot fire a stale
         // timer.
         if (timer != null) {

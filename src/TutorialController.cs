@@ -128,7 +128,9 @@ public class TutorialController : MonoBehaviour {
         tutorialImageLayout.preferredWidth = 0;
         tutorialImageLayout.preferredHeight = 0;
         tutorialText.text = String.Empty;
-        tapper.KillTapper ();
+        if (tapper != null) {
+            tapper.KillTapper ();
+        }
 
         Timer.DelayedExecute (() => {
 
@@ -161,8 +163,9 @@ public class TutorialController : MonoBehaviour {
 
 		DisplayNextMessage (index, count);
 
-        // Marks the tutorial finished when the requested range ends within the message array.
-        if (index + (count >= 0 ? count : 0) <= messages.Length - 1) {
+        // Marks the tutorial finished when the requested range ends within the message array; a
+        // count of -1 runs to its end, from a message inside it.
+        if (index + (count >= 0 ? count : 1) <= messages.Length) {
             PlayerPrefs.SetInt ("FinishedTutorial" + GameController.Instance.currentGame.gameId, 1);
         }
         

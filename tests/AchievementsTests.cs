@@ -38,5 +38,10 @@ public class AchievementsTests {
 		Assert.Equal(100f, Reported(AchievementsManager.AchievementPurikuraPhoto), 3);
 		Assert.Equal(20f, Reported(AchievementsManager.AchievementPurikuraPhoto10), 3);
 		Assert.Equal(30f, Reported(AchievementsManager.AchievementBearistaSpill), 3);
+
+		for (int i = 60; i < 100; i++) {
+			AchievementsManager.PancakeGreatCatch();
+		}
+		Assert.Equal(100f, Reported(AchievementsManager.AchievementPancakeCatch), 3);
 	}
 }

@@ -20,8 +20,13 @@ public class AdsTests : EngineTest {
 		EngineLoop.Run(0.1f);
 		UpsightManager.contentRequestFailedEvent += id => requests.Add(id);
 
-		// A placement asked for while a video plays is sent when the video ends.
+		// A loaded slot that the SDK cannot play yet leaves the sound on and waits for the next call.
 		freewheel.SendMessage("onFreeWheelMessage", "SLOT_LOADED");
+		Assert.False(GameController.Instance.IsMute());
+		FreeWheel.ReadyToPlay = true;
+		freewheel.ShowAds();
+
+		// A placement asked for while a video plays is sent when the video ends.
 		freewheel.SendMessage("onFreeWheelMessage", "SHOW_STARTED");
 		Assert.True(GameController.Instance.IsMute());
 		Assert.False(camera.enabled || canvas.enabled);
@@ -49,5 +54,12 @@ public class AdsTests : EngineTest {
 		freewheel.SendMessage("onFreeWheelMessage", "SHOW_ENDED");
 		Assert.True(camera.enabled && canvas.enabled);
 		Assert.Equal(1f, AudioListener.volume);
+		FreeWheel.ReadyToPlay = false;
+
+		// A later failed request leaves a camera that the game has since turned off as it is.
+		camera.enabled = false;
+		freewheel.RequestAds(FreewheelPlacement.play, false);
+		EngineLoop.Run(0.1f);
+		Assert.False(camera.enabled);
 	}
 }

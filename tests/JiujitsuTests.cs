@@ -230,4 +230,27 @@ public class JiujitsuTests : JudoSceneTest {
 		Assert.Equal(1, judo.difficulty);
 		Assert.Contains(judo.currentChallengeGroup, settings.mediumChallenges);
 	}
+
+	[Fact]
+	public void HidingAnEventsObjectWithNoMiniGameKeepsTheRoundsEnd() {
+		StartRound();
+		GameObject events = new GameObject("Events");
+		events.AddComponent<MiniGameEvents>();
+		EngineLoop.Step();
+		events.SetActive(false);
+		EngineLoop.Run(12f);
+		Assert.True(judo.gameEnded);
+		Assert.NotNull(User.ListOfGamesPlayed.Find(g => g.GameId == 1));
+	}
+
+	[Fact]
+	public void ACycleWhoseAnimationIdHasNoGroupEndsWithAPlainGroup() {
+		StartRound();
+		settings.easyChallenges.AddRange(settings.mediumChallenges);
+		settings.easyAnimationChallenges.Clear();
+		SwipeGroup();
+		SwipeGroup();
+		Assert.Contains(judo.currentChallengeGroup, settings.easyChallenges);
+		Assert.False(judo.IsCurrentChallengeComplete());
+	}
 }

@@ -158,6 +158,11 @@ public class LobbyTests : IDisposable {
 		clientGame.MiniGameEnded(42, 0);
 		Until(() => RoundShown(h) && RoundShown(c) && RoundShown(late), h, c, late);
 
+		// A second network controller, as a scene that holds one brings, leaves the lobby connected.
+		h.Add("MultiplayerConnector");
+		h.Step();
+		Assert.Equal("ConnectedAsServer", h.Get("Daltara.MS.MasterServerLobbyConnector", "Instance").state.ToString());
+
 		h.Lobby.SendTournamentGameList(new List<int> { 2, 1 });
 		Until(() => clientGame.tournamentList.Count == 2, h, c, late);
 		Assert.Equal(new List<int> { 2, 1 }, (List<int>)clientGame.tournamentList);

@@ -61,6 +61,17 @@ public class TitleScreenTests : EngineTest {
 		Assert.Equal(GameState.State_GameStarted, GameController.Instance.currentGameState);
 		Assert.True(GUI_Controller.Instance.GetCurrentGUIGroup().root.activeSelf);
 		Assert.False(scene.title.gameObject.activeInHierarchy);
+
+		// Back on the title (a menu's back button), Play runs the story again and it ends again.
+		GameController.Instance.UpdateGameState((int)GameState.State_Title);
+		scene.play.onClick.Invoke();
+		EngineLoop.Run(1.5f);
+		scene.storyButton1.onClick.Invoke();
+		EngineLoop.Run(1f);
+		scene.storyButton2.onClick.Invoke();
+		EngineLoop.Run(1f);
+		Assert.Equal(GameState.State_GameStarted, GameController.Instance.currentGameState);
+		Assert.False(scene.story.storyCard2.gameObject.activeSelf);
 	}
 
 	[Fact]

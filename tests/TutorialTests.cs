@@ -48,6 +48,23 @@ public class TutorialTests : JudoSceneTest {
 		Assert.True(TutorialController.Instance.isShowingTutorial);
 	}
 
+	[Fact]
+	public void AWholeRangeOfHintsWithNoTapperUnpausesAndIsMarkedFinished() {
+		BuildRound();
+		TutorialController tutorial = TutorialController.Instance;
+		tutorial.tapper = null;
+		tutorial.StartTutorial(0, GameController.Instance.currentGame.tutorialMessages.Length);
+		Assert.True(GameController.Instance.GamePaused);
+		Button panel = tutorial.disablableObject.GetComponent<Button>();
+		panel.onClick.Invoke();
+		EngineLoop.Run(0.3f);
+		panel.onClick.Invoke();
+		EngineLoop.Run(0.3f);
+		Assert.False(tutorial.disablableObject.activeSelf);
+		Assert.False(GameController.Instance.GamePaused);
+		Assert.Equal(1, PlayerPrefs.GetInt("FinishedTutorial1"));
+	}
+
 	// The player closes the app and starts it again.
 	static void NewStart() {
 		Application.Quit();

@@ -4,7 +4,7 @@ using Xunit;
 
 public class UiHelperTests : EngineTest {
 
-	int clicks, disabledClicks;
+	int clicks, disabledClicks, popupClicks;
 
 	static Button EscapeButton(string name, bool active, bool overrideOthers) {
 		GameObject go = new GameObject(name);
@@ -45,14 +45,19 @@ public class UiHelperTests : EngineTest {
 		Button back = EscapeButton("Back", true, false);
 		back.onClick.AddListener(() => clicks++);
 		Button popup = EscapeButton("PopupClose", false, true);
+		popup.onClick.AddListener(() => popupClicks++);
 		popup.gameObject.SetActive(false);
 		EngineLoop.Step();
 
 		PressEscape(1);
-		Assert.Equal(0, clicks);
+		Assert.Equal(1, clicks);
 		popup.gameObject.SetActive(true);
 		PressEscape(1);
 		Assert.Equal(1, clicks);
+		Assert.Equal(1, popupClicks);
+		popup.gameObject.SetActive(false);
+		PressEscape(1);
+		Assert.Equal(2, clicks);
 	}
 
 	[Fact]

@@ -26,8 +26,11 @@ public static class FreeWheel {
 		runner.StartCoroutine(SendNextFrame("REQUEST_FAILED"));
 	}
 
+	// Nothing loads here, so this stays false unless a test playing the SDK's part sets it.
+	public static bool ReadyToPlay;
+
 	public static bool IsReadyToPlayAds () {
-		return false;
+		return ReadyToPlay;
 	}
 
 	// Nothing was loaded, so there is nothing to show.

@@ -710,8 +710,8 @@ namespace Daltara.MS
 
         public void SendData(string data)
         {
-            // Nothing is sent while Disconnected.
-            if (state != MasterServerState.Disconnected)
+            // Nothing is sent while Disconnected, or before the communicator exists.
+            if (state != MasterServerState.Disconnected && MasterServerCommunicator.Instance != null)
             {
                 GlitchDebug.Log("[MS] SendData: " + data, "GCData");
                 MasterServerCommunicator.Instance.SendData(data);
@@ -724,11 +724,14 @@ namespace Daltara.MS
             {
                 GlitchDebug.Log("[MS] SendDataUnreliably: " + data, "GCData");
                 // The server streams through its single communicator. A client uses the
-                // communicator whose NetworkView it owns. If none is found, the data is dropped
+                // communicator whose NetworkView it owns. If none exists yet, the data is dropped
                 // without notice.
                 if (Network.isServer)
                 {
-                    MasterServerCommunicator.Instance.StreamData(data);
+                    if (MasterServerCommunicator.Instance != null)
+                    {
+                        MasterServerCommunicator.Instance.StreamData(data);
+                    }
                 }
                 else
                 {
