@@ -316,7 +316,7 @@ public class MultiplayerConnector : MonoBehaviour {
 			if (dataReceived.Length < 2 || !int.TryParse(dataReceived[1], out game))
 				break;
 			GameController.Instance.SetCurrentGame(game);
-			GameController.Instance.UpdateGameState(2);
+			GameController.Instance.UpdateGameState((int)GameState.State_GameIntro);
 			break;
 
 		case (int)WBBCommands.gamePlayerReady:

@@ -38,7 +38,7 @@ public class ShopGroupScript : MonoBehaviour {
 	public void SelectGroup()
 	{
 		ShopController.Instance.SetCurrentGroupOfItems(groupId);
-		GameController.Instance.UpdateGameState(26);
+		GameController.Instance.UpdateGameState((int)GameState.State_ShopItems);
 	}
     public void PlaySoundClick()
     {

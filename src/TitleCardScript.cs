@@ -288,15 +288,15 @@ public class TitleCardScript : MonoBehaviour {
     #region Load
 
     /// <summary>
-    /// Game state 18 opens settings and 1 starts the game.
+    /// Opens the settings, or else starts the game.
     /// </summary>
     private void Load (bool loadSettings = false) {
 
         if (loadSettings == true) {
-            GameController.Instance.UpdateGameState(18);
+            GameController.Instance.UpdateGameState((int)GameState.State_Settings);
         }
         else {
-            GameController.Instance.UpdateGameState(1);
+            GameController.Instance.UpdateGameState((int)GameState.State_GameStarted);
         }
 
     }

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 10: Upsight placements and FreeWheel videos wait for each other. The test plays the video
+/// Upsight placements and FreeWheel videos wait for each other. The test plays the video
 /// SDK's part, sending its messages by name as the SDK does.
 /// </summary>
 public class AdsTests : EngineTest {

@@ -112,7 +112,7 @@ public class ShopTests : EngineTest {
 		ShopController shop = ShopController.Instance;
 		EngineLoop.Run(0.1f);
 
-		GameController.Instance.UpdateGameState(0);
+		GameController.Instance.UpdateGameState((int)GameState.State_Title);
 		Assert.Equal("Jiu-jitsu", group.groupName.text);
 		Assert.Equal("2", group.purchasedItems.text);
 		Tap(group);
@@ -152,7 +152,7 @@ public class ShopTests : EngineTest {
 		Tap(buy);
 		Assert.Equal(2500, User.coinsEarned);
 		Assert.False(shop.IsPurchased(105));
-		GameController.Instance.UpdateGameState(0);
+		GameController.Instance.UpdateGameState((int)GameState.State_Title);
 		Assert.Equal("3", group.purchasedItems.text);
 
 		GameController.Instance.SetCurrentGame(1);
@@ -175,7 +175,7 @@ public class ShopTests : EngineTest {
 
 		BuildShop();
 		EngineLoop.Step();
-		GameController.Instance.UpdateGameState(0);
+		GameController.Instance.UpdateGameState((int)GameState.State_Title);
 		Tap(group);
 		ItemScript row = Rows(list)[101];
 		Assert.True(row.SpriteItemBought.gameObject.activeSelf);

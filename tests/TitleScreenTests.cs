@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 1: the title scene the example builds, run as a player runs it.
+/// The title scene the example builds, run as a player runs it.
 /// </summary>
 public class TitleScreenTests : EngineTest {
 
