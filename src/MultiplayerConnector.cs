@@ -197,14 +197,14 @@ public class MultiplayerConnector : MonoBehaviour {
     //7 gameScore; playerSessionId + ";" + score + ";" + gameId (reliable)
     //8 tournamentGameList; {(int index of gameId),}; (reliable)
 
-    void connectionChanged(GlitchConnectionEvent obj)
+    void connectionChanged(GlitchConnectionEvent connectionEvent)
 	{
-		if (obj.Type == GlitchConnectionEvent.GlitchConnectionEventType.Established)
+		if (connectionEvent.Type == GlitchConnectionEvent.GlitchConnectionEventType.Established)
 		{			
 			GlitchDebug.Log("Connection made", "important");
 			isConnected = true;	
 		}
-		else if (obj.Type == GlitchConnectionEvent.GlitchConnectionEventType.ConnectionLost)
+		else if (connectionEvent.Type == GlitchConnectionEvent.GlitchConnectionEventType.ConnectionLost)
 		{			
 			GlitchDebug.Log("Connection lost", "important");
             isConnected = false;
@@ -224,7 +224,7 @@ public class MultiplayerConnector : MonoBehaviour {
 			if (!GameController.Instance.GamePaused && (GameController.Instance.currentGameState == GameState.State_GameIngame))
 				GameController.Instance.TogglePause();
 
-            GUI_Controller.Instance.PopupFailedToConnect(obj.Type);
+            GUI_Controller.Instance.PopupFailedToConnect(connectionEvent.Type);
             joinFailed = true;
 
             if (waitingForConnection != null)
@@ -232,9 +232,9 @@ public class MultiplayerConnector : MonoBehaviour {
         }
 	}
 
-	void receiveData(GlitchData obj)
+	void receiveData(GlitchData message)
 	{
-		String[] dataReceived = obj.Data.Split(';');
+		String[] dataReceived = message.Data.Split(';');
 
 		if (dataReceived == null || dataReceived.Length == 0)
             return;
@@ -294,19 +294,19 @@ public class MultiplayerConnector : MonoBehaviour {
 
             for (int i = 1; i < dataReceived.Length; i++)
             {
-                PlayerData playerPlayerData = PlayerData.Deserialize(dataReceived[i]);
+                PlayerData player = PlayerData.Deserialize(dataReceived[i]);
 
-                if (playerPlayerData.playerSessionId.Equals(sessionID))
+                if (player.playerSessionId.Equals(sessionID))
                 {
-                    playerPlayerData.local = true;
-                    PlayerController.Instance.currentPlayer = playerPlayerData;
+                    player.local = true;
+                    PlayerController.Instance.currentPlayer = player;
                 }
                 else
                 {
-                    playerPlayerData.local = false;
+                    player.local = false;
                 }
 
-                newPlayerList.Add(playerPlayerData);
+                newPlayerList.Add(player);
             }
             PlayerController.Instance.SetListOfPlayers(newPlayerList);
             break;
@@ -326,8 +326,8 @@ public class MultiplayerConnector : MonoBehaviour {
 
 			for(int i=0; i <  PlayerController.Instance.ListOfPlayers.Count && i < playerIsReady.Length; i++)
 			{
-                PlayerData playerList = PlayerController.Instance.ListOfPlayers[i];
-                if (playerList.playerSessionId.Equals (sessionIDReady))
+                PlayerData player = PlayerController.Instance.ListOfPlayers[i];
+                if (player.playerSessionId.Equals (sessionIDReady))
 				{
 					playerIsReady[i]=true;
 					break;
@@ -343,8 +343,8 @@ public class MultiplayerConnector : MonoBehaviour {
 
 			for(int i=0; i <  PlayerController.Instance.ListOfPlayers.Count && i < playerFinished.Length; i++)
 			{
-                PlayerData playerList = PlayerController.Instance.ListOfPlayers[i];
-                if (playerList.playerSessionId.Equals (sessionIDFinished))
+                PlayerData player = PlayerController.Instance.ListOfPlayers[i];
+                if (player.playerSessionId.Equals (sessionIDFinished))
 				{
 					playerFinished[i]=true;
 					break;
@@ -354,13 +354,11 @@ public class MultiplayerConnector : MonoBehaviour {
 
 			break;
 		case (int)WBBCommands.gameScore:
-			int scoreFromGame = 0;
 			int gameIdFromScore = 0;
 
 			if (dataReceived.Length > 3)
 			{
-				if (int.TryParse (dataReceived [3], out scoreFromGame))
-					gameIdFromScore = scoreFromGame;
+				int.TryParse (dataReceived [3], out gameIdFromScore);
 			}
 			int score;
 			Guid sessionIdPlayerScore;
@@ -369,13 +367,13 @@ public class MultiplayerConnector : MonoBehaviour {
             GamePlayed gameFromScore = new GamePlayed(gameIdFromScore, score, false);
 			GlitchDebug.Log("[WBB] player score ("+ sessionIdPlayerScore + "): "+score, "warning");
 
-            foreach (PlayerData playerScore in PlayerController.Instance.ListOfPlayers)
+            foreach (PlayerData player in PlayerController.Instance.ListOfPlayers)
 			{
-                if (!playerScore.local && playerScore.playerSessionId.Equals (sessionIdPlayerScore))
+                if (!player.local && player.playerSessionId.Equals (sessionIdPlayerScore))
 				{
-                    playerScore.currentScore = score;
-                    playerScore.currentTournamenetScore += score;
-                    playerScore.currentListOfGamesPlayed.Add(gameFromScore);
+                    player.currentScore = score;
+                    player.currentTournamenetScore += score;
+                    player.currentListOfGamesPlayed.Add(gameFromScore);
 				}
 			}
 
@@ -400,7 +398,7 @@ public class MultiplayerConnector : MonoBehaviour {
 						return;
 					setList.Add (gameIndex);
 				}
-				GameController.Instance.SetTournamentList(setList.ToList());//Recieve for the client.
+				GameController.Instance.SetTournamentList(setList);//Recieve for the client.
 			break;
 		default:
 			GlitchDebug.Log("[WBB] Unknown network command received (receivedData): "+dataReceived[0], "error");

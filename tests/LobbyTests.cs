@@ -150,7 +150,7 @@ public class LobbyTests : IDisposable {
 		Until(() => h.Lobby.playerIsReady[1], h, c, late);
 
 		h.Lobby.StartGame(1);
-		Until(() => (int)clientGame.currentGameState == 2, h, c, late);
+		Until(() => (int)clientGame.currentGameState == (int)GameState.State_GameIntro, h, c, late);
 		Assert.Equal(1, (int)clientGame.currentGame.gameId);
 
 		hostGame.SetCurrentGame(1);
@@ -214,7 +214,7 @@ public class LobbyTests : IDisposable {
 		h.Lobby.SendTournamentGameList(new List<int> { 1 });
 		Until(() => clientGame.tournamentList.Count == 1, h, c);
 		Assert.Equal(seed, (int)clientGame.randomSeed);
-		Assert.Equal(0, (int)clientGame.currentGameState);
+		Assert.Equal((int)GameState.State_Title, (int)clientGame.currentGameState);
 		Assert.Null(clientGame.currentGame);
 		Assert.Equal("ConnectedAsClient", c.Get("Daltara.MS.MasterServerLobbyConnector", "Instance").state.ToString());
 	}

@@ -220,8 +220,7 @@ namespace Daltara.MS
 
                 GlitchDebug.Log("[MS] Failed to Start a server, ERROR: " + error.ToString(), "error");
 
-                // -2 and 15
-                if (error == NetworkConnectionError.ConnectionFailed || (int)error == -2)
+                if (error == NetworkConnectionError.ConnectionFailed || error == NetworkConnectionError.CreateSocketOrThreadFailure)
                 {
                     if (OnConnectionChanged != null)
                     {
@@ -421,8 +420,7 @@ namespace Daltara.MS
                 GlitchDebug.Log("[MS] Join Server failed", "Masterserver");
                 GlitchDebug.Log("ERROR: " + error.ToString(), "warning");
 
-                // -2 and 15
-                if (error == NetworkConnectionError.ConnectionFailed || (int)error == -2)
+                if (error == NetworkConnectionError.ConnectionFailed || error == NetworkConnectionError.CreateSocketOrThreadFailure)
                 {
                     if (OnConnectionChanged != null)
                     {
@@ -460,8 +458,7 @@ namespace Daltara.MS
         {
             GlitchDebug.Log("[MS] OnFailedToConnect error: " + error.ToString(), "error");
 
-            // -2 and 15
-            if (error == NetworkConnectionError.ConnectionFailed || (int)error == -2)
+            if (error == NetworkConnectionError.ConnectionFailed || error == NetworkConnectionError.CreateSocketOrThreadFailure)
             {
                 if (OnConnectionChanged != null)
                 {
@@ -696,13 +693,13 @@ namespace Daltara.MS
             state = MasterServerState.Disconnected;
         }
 
-        void MasterServerCommunicator_OnReceiveData(string obj)
+        void MasterServerCommunicator_OnReceiveData(string data)
         {
             if (OnReceiveData != null)
             {
                 // PeerID is this connector's own peerID, not the sender's, whoever sent the
                 // message.
-                GlitchData gData = new GlitchData { Data = obj, PeerID = this.peerID };
+                GlitchData gData = new GlitchData { Data = data, PeerID = this.peerID };
                 GlitchDebug.Log("[MS] Data received: " + gData.Data, "GCData");
                 OnReceiveData(gData);
             }
