@@ -130,31 +130,31 @@ public class GameDataController : MonoBehaviour {
     private void RefreshStyles () {
         RefreshingStyles = true;
         for (int i = 0; i < FontStyles.Count; i++) {
-            GlitchTextMeshProStyleFontProps Font = null;
-            foreach (GlitchTextMeshProStyleFontProps FontList in FontStyles[i].FontLanguageList) {
-                if (FontList.LanguageCodes.Any(item => item.Equals(LanguageManager.Instance.CurrentlyLoadedCulture.languageCode))) {
-                    Font = FontList;
+            GlitchTextMeshProStyleFontProps fontProps = null;
+            foreach (GlitchTextMeshProStyleFontProps props in FontStyles[i].FontLanguageList) {
+                if (props.LanguageCodes.Any(item => item.Equals(LanguageManager.Instance.CurrentlyLoadedCulture.languageCode))) {
+                    fontProps = props;
                     break;
                 }
             }
 
             // No font for this language in this style; its slot stays as it was.
-            if (Font == null) {
+            if (fontProps == null) {
                 continue;
             }
 
             TextMeshProFont FontAsset = ScriptableObject.CreateInstance<TextMeshProFont>();
-            FontAsset.AddFaceInfo(Font.Atlas.fontInfo);
-            FontAsset.AddGlyphInfo(Font.Atlas.characterDictionary.Values.ToArray());
-            FontAsset.AddKerningInfo(Font.Atlas.kerningInfo);
-            FontAsset.atlas = Font.Atlas.atlas;
+            FontAsset.AddFaceInfo(fontProps.Atlas.fontInfo);
+            FontAsset.AddGlyphInfo(fontProps.Atlas.characterDictionary.Values.ToArray());
+            FontAsset.AddKerningInfo(fontProps.Atlas.kerningInfo);
+            FontAsset.atlas = fontProps.Atlas.atlas;
 
-            if (Font.MaterialStyle is Material) {
-                Material mat = new Material(Font.MaterialStyle);
-                mat.shaderKeywords = Font.MaterialStyle.shaderKeywords;
+            if (fontProps.MaterialStyle is Material) {
+                Material mat = new Material(fontProps.MaterialStyle);
+                mat.shaderKeywords = fontProps.MaterialStyle.shaderKeywords;
                 // Fills the shader property IDs before the ID_ fields are used below.
                 ShaderUtilities.GetShaderPropertyIDs();
-                mat.name = Font.MaterialStyle.name;
+                mat.name = fontProps.MaterialStyle.name;
                 mat.SetTexture(ShaderUtilities.ID_MainTex, FontAsset.atlas);
                 mat.SetFloat(ShaderUtilities.ID_TextureWidth, FontAsset.atlas.width);
                 mat.SetFloat(ShaderUtilities.ID_TextureHeight, FontAsset.atlas.height);
@@ -194,7 +194,6 @@ public class GameDataController : MonoBehaviour {
     /// any changed, rebuilds the styles.
     /// </summary>
     public IEnumerator UpdateFontAssets (AssetBundle fontBundle = null) {
-        bool UpdateFonts = true;
         // Polls once per second so atlases are not swapped in the middle of RefreshStyles.
         while (RefreshingStyles) {
             yield return new WaitForSeconds(1);
@@ -293,47 +292,47 @@ public class GameDataController : MonoBehaviour {
             }
 
             foreach (GlitchTextMeshProFontStyleRef fontStyle in Instance.FontStyles) {
-                foreach (GlitchTextMeshProStyleFontProps langList in fontStyle.FontLanguageList) {
+                foreach (GlitchTextMeshProStyleFontProps fontProps in fontStyle.FontLanguageList) {
                     // An entry is checked against each language in turn and gets only the first
                     // match, even if it lists several codes.
-                    if (langList.LanguageCodes.Any(item => item.Equals(en_FontName.Substring(0, 2)))) {
+                    if (fontProps.LanguageCodes.Any(item => item.Equals(en_FontName.Substring(0, 2)))) {
                         if (enFont != null) {
                             // Each atlas swap waits one frame.
                             yield return new WaitForEndOfFrame();
                             GlitchDebug.Log("Setting: " + enFont.name, "warning");
-                            langList.Atlas = enFont;
-                            fontsUpdated |= UpdateFonts;
+                            fontProps.Atlas = enFont;
+                            fontsUpdated = true;
                         }
                     }
-                    else if (langList.LanguageCodes.Any(item => item.Equals(ru_FontName.Substring(0, 2)))) {
+                    else if (fontProps.LanguageCodes.Any(item => item.Equals(ru_FontName.Substring(0, 2)))) {
                         if (ruFont != null) {
                             yield return new WaitForEndOfFrame();
                             GlitchDebug.Log("Setting: " + ruFont.name, "warning");
-                            langList.Atlas = ruFont;
-                            fontsUpdated |= UpdateFonts;
+                            fontProps.Atlas = ruFont;
+                            fontsUpdated = true;
                         }
                     }
-                    else if (langList.LanguageCodes.Any(item => item.Equals(ko_FontName.Substring(0, 2)))) {
+                    else if (fontProps.LanguageCodes.Any(item => item.Equals(ko_FontName.Substring(0, 2)))) {
                         if (koFont) {
                             yield return new WaitForEndOfFrame();
                             GlitchDebug.Log("Setting: " + koFont.name, "warning");
-                            langList.Atlas = koFont;
-                            fontsUpdated |= UpdateFonts;
+                            fontProps.Atlas = koFont;
+                            fontsUpdated = true;
                         }
                     }
-                    else if (langList.LanguageCodes.Any(item => item.Equals(ja_FontName.Substring(0, 2)))) {
+                    else if (fontProps.LanguageCodes.Any(item => item.Equals(ja_FontName.Substring(0, 2)))) {
                         if (jaFont) {
                             yield return new WaitForEndOfFrame();
                             GlitchDebug.Log("Setting: " + jaFont.name, "warning");
-                            langList.Atlas = jaFont;
-                            fontsUpdated |= UpdateFonts;
+                            fontProps.Atlas = jaFont;
+                            fontsUpdated = true;
                         }
                     }
-                    else if (langList.LanguageCodes.Any(item => item.Equals(zh_FontName.Substring(0, 2))) && zhFont) {
+                    else if (fontProps.LanguageCodes.Any(item => item.Equals(zh_FontName.Substring(0, 2))) && zhFont) {
                         yield return new WaitForEndOfFrame();
                         GlitchDebug.Log("Setting: " + zhFont.name, "warning");
-                        langList.Atlas = zhFont;
-                        fontsUpdated |= UpdateFonts;
+                        fontProps.Atlas = zhFont;
+                        fontsUpdated = true;
                     }
                 }
             }
@@ -368,7 +367,7 @@ public class GameDataController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Returns the copy made in Awake, not the localized ListOfGames.
+    /// Returns the list copied in Awake, not ListOfGames itself.
     /// </summary>
     public List<GameData> GetListOfGames () {
         return currentListOfGames;
@@ -399,13 +398,11 @@ public class GameDataController : MonoBehaviour {
 
     public Sprite GetPlayerIcon (int iconId) {
         // Throws ArgumentOutOfRangeException if iconId is outside 0 to Count-1.
-        Sprite icon = ListOfPlayerSprites[iconId];
-        return icon;
+        return ListOfPlayerSprites[iconId];
     }
 
     public int GetGameIdByLevelId (int levelId) {
-        int gameId = ListOfGames.Find(x => x.LevelId == levelId).gameId;
-        return gameId;
+        return ListOfGames.Find(x => x.LevelId == levelId).gameId;
     }
     #endregion
 

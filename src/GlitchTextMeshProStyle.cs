@@ -13,16 +13,16 @@ public class GlitchTextMeshProStyle : MonoBehaviour {
 
 	public GlitchTextMeshProStyles style;
 
-	private GameDataController gameData;
+	private GameDataController gameDataController;
 
 	void OnEnable () {
-		gameData = GameDataController.Instance;
-		gameData.OnRefreshTextMeshProStyles += RefreshStyle;
+		gameDataController = GameDataController.Instance;
+		gameDataController.OnRefreshTextMeshProStyles += RefreshStyle;
 	}
 
 	void OnDisable () {
-		if (gameData != null) {
-			gameData.OnRefreshTextMeshProStyles -= RefreshStyle;
+		if (gameDataController != null) {
+			gameDataController.OnRefreshTextMeshProStyles -= RefreshStyle;
 		}
 	}
 

@@ -74,7 +74,7 @@ public class LocalizationUpdateController : MonoBehaviour {
 		
 		int currentVersion = 0;
 		// A version of 0 online means no fonts to download.
-		int onlineVersion = (int)AppInitializer.fontVersion;
+		int onlineVersion = AppInitializer.fontVersion;
 		bool success = false;
 		string bundleName = "fonts";
 		
@@ -99,8 +99,7 @@ public class LocalizationUpdateController : MonoBehaviour {
 			
 			yield return StartCoroutine(AssetBundleManager.downloadAndSaveAssetBundle(bundleName, url, localFilename));
 			
-			var fontsBundle = AssetBundleManager.getAssetBundle(bundleName);
-			if(fontsBundle != null)
+			if(AssetBundleManager.getAssetBundle(bundleName) != null)
 			{
 				success = true;
 				GlitchDebug.Log("Downloading font asset completed!", "LOCALIZATION");

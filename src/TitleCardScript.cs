@@ -176,14 +176,14 @@ public class TitleCardScript : MonoBehaviour {
     
     void Update () {
 
-        // This runs one frame after Start, and only once per DoActualStart.
+        // This runs in the first Update after DoActualStart, and only once per call.
         if (first == true) {
             first = false;
             StartCoroutine (instantiator ());
             // Only the first two letters are compared, so a regional code such as "pt-BR" matches
             // "pt". A code shorter than two characters would throw here.
-            string cLangCode = LanguageManager.Instance.CurrentlyLoadedCulture.languageCode.ToLower().Substring(0,2);
-            if (!currentLanguageCode.Equals (cLangCode)) {
+            string loadedLangCode = LanguageManager.Instance.CurrentlyLoadedCulture.languageCode.ToLower().Substring(0,2);
+            if (!currentLanguageCode.Equals (loadedLangCode)) {
                 GetStoredLanguageInfo ();
             }
         }
@@ -213,8 +213,7 @@ public class TitleCardScript : MonoBehaviour {
         // Falls back to English when no language has been saved.
         if (PlayerPrefs.HasKey ("LanguageSettings")) {
             try {
-                string savedLang = PlayerPrefs.GetString("LanguageSettings");
-                languageCode = savedLang;
+                languageCode = PlayerPrefs.GetString("LanguageSettings");
             }
             catch (System.Exception) {
             }
@@ -254,9 +253,7 @@ public class TitleCardScript : MonoBehaviour {
 
         // Each localized logo is picked by language prefix. For any other language the sprite
         // already in place stays.
-        string lang = "en";
-
-		lang = LanguageManager.Instance.CurrentlyLoadedCulture.languageCode;
+		string lang = LanguageManager.Instance.CurrentlyLoadedCulture.languageCode;
 
 		if (lang.ToLower ().Substring (0, 2) == "es") {
 			imgLogo.sprite = Resources.Load<Sprite>("WBB_FFA_Logo_2004x586_es");
