@@ -115,12 +115,12 @@ public class AchievementsManager {
 		foodcourtSurviveTimer = 0.0f;
 	}
 	
-	static int pancakesFlipLastReport = 0;
+	static int pancakesCatchLastReport = 0;
 	public static void PancakeFlipped()
 	{
 		pancakesFlipCounter ++;
 		// Reports on every flip: 250 flips of 1000 sends 25%.
-		ReportAchievement(AchievementPancakeFlip, (float)pancakesFlipCounter / (float)pancakesFlipMax, true);
+		ReportAchievement(AchievementPancakeFlip, (float)pancakesFlipCounter / pancakesFlipMax, true);
 	}
 	
 	public static void PancakeGreatCatch()
@@ -128,9 +128,9 @@ public class AchievementsManager {
 		pancakesCatchCounter ++;
 		// Reports when the count has risen by more than 50 since the last report, or has reached
 		// the target of 100; 51 catches report 51%, and the 100th reports 100%.
-		if(pancakesCatchCounter - pancakesFlipLastReport > jiuJitsuSecondMoveMax || pancakesCatchCounter >= pancakesCatchMax)
+		if(pancakesCatchCounter - pancakesCatchLastReport > jiuJitsuSecondMoveMax || pancakesCatchCounter >= pancakesCatchMax)
 		{
-			pancakesFlipLastReport = pancakesCatchCounter;
+			pancakesCatchLastReport = pancakesCatchCounter;
 			ReportAchievement(AchievementPancakeCatch, pancakesCatchCounter/ (float)pancakesCatchMax, true);
 		}
 	}
@@ -143,7 +143,7 @@ public class AchievementsManager {
 		if(segwayOffroadCounter - segwayOffroadLastReport > 100)
 		{
 			segwayOffroadLastReport = segwayOffroadCounter;
-			ReportAchievement(AchievementSegwayOffroad, (float)segwayOffroadCounter / (float)segwayOffroadMax, true);
+			ReportAchievement(AchievementSegwayOffroad, segwayOffroadCounter / segwayOffroadMax, true);
 		}
 	}
 	
@@ -153,7 +153,7 @@ public class AchievementsManager {
 		if(segwayDriveCounter - segwayDriveLastReport > 100)
 		{
 			segwayDriveLastReport = segwayDriveCounter;
-			ReportAchievement(AchievementSegwayDrive, (float)segwayDriveCounter / (float)segwayDriveMax, true);
+			ReportAchievement(AchievementSegwayDrive, segwayDriveCounter / segwayDriveMax, true);
 		}
 	}
 	
@@ -161,8 +161,8 @@ public class AchievementsManager {
 	{
 		jiujitsuMovesCounter ++;
 		// The same count feeds both targets: 15 moves gives 100% and 30%.
-		ReportAchievement(AchievementJiujitsuMove15, (float)jiujitsuMovesCounter/(float)(jiuJitsuFirstMoveMax), true);
-		ReportAchievement(AchievementJiuJitsuMove50, (float)jiujitsuMovesCounter/(float)(jiuJitsuSecondMoveMax), true);
+		ReportAchievement(AchievementJiujitsuMove15, (float)jiujitsuMovesCounter/jiuJitsuFirstMoveMax, true);
+		ReportAchievement(AchievementJiuJitsuMove50, (float)jiujitsuMovesCounter/jiuJitsuSecondMoveMax, true);
 	}
 	
 	public static void PurikuraPhoto(int dropTargets)
@@ -172,7 +172,7 @@ public class AchievementsManager {
 			// Progress is a fraction of 1, so one photo completes it (100%).
 			ReportAchievement(AchievementPurikuraPhoto, 1f, true);
 			purikuraPhotoCounter ++;
-			ReportAchievement(AchievementPurikuraPhoto10, (float)purikuraPhotoCounter/(float)10, true);
+			ReportAchievement(AchievementPurikuraPhoto10, (float)purikuraPhotoCounter/purikuraPhotoMax, true);
 		}
 	}
 	
@@ -191,13 +191,13 @@ public class AchievementsManager {
 	public static void FoodcourtCheese()
 	{
 		foodcourtCheeseCounter ++;
-		ReportAchievement(AchievementFoodcourtCheese, (float)(foodcourtCheeseCounter)/(float)10, true);
+		ReportAchievement(AchievementFoodcourtCheese, (float)foodcourtCheeseCounter/foodcourtCheeseMax, true);
 	}
 	
 	public static void BearistaServe()
 	{
 		bearistaServeCounter ++;
-		ReportAchievement(AchievementBearistaServe, (float)(bearistaServeCounter)/(float)100, true);
+		ReportAchievement(AchievementBearistaServe, bearistaServeCounter/bearistaServeMax, true);
 	}
 	
 	/// <summary>
@@ -206,7 +206,7 @@ public class AchievementsManager {
 	public static void BearistaFinishCup()
 	{
 		bearistaSpillCounter ++;
-		ReportAchievement(AchievementBearistaSpill, (float)(bearistaSpillCounter)/(float)10, true);
+		ReportAchievement(AchievementBearistaSpill, bearistaSpillCounter/bearistaSpillMax, true);
 	}
 	
 	public static void BearistaSpill()

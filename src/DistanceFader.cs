@@ -93,9 +93,9 @@ public class DistanceFader : MonoBehaviour {
             else
             {
                 //fading in or out
-                float x = cutoffDistance - beginFadeDistance;
-                float y = (Mathf.Sqrt(distanceToCameraSquared) - beginFadeDistance);
-                float perc = y / x;
+                float fadeLength = cutoffDistance - beginFadeDistance;
+                float distanceIntoFade = (Mathf.Sqrt(distanceToCameraSquared) - beginFadeDistance);
+                float perc = distanceIntoFade / fadeLength;
                 perc = 1 - perc;
                 // Material and color are only written when alpha has changed by more than 0.01.
                 if (Mathf.Abs(alpha - perc) > 0.01f)

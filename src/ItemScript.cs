@@ -34,9 +34,9 @@ public void SetItemSprite(Sprite itemSprite)
 	{
 		ItemPriceValue.text = itemPrice;
 	}
-	public void SetSpriteBought(Sprite itemBoughSprite)
+	public void SetSpriteBought(Sprite itemBoughtSprite)
 	{
-		SpriteItemBought.sprite = itemBoughSprite;
+		SpriteItemBought.sprite = itemBoughtSprite;
 	}
 	/// <summary>
 	/// The price group hides for owned items; for unowned items the owned markers are left as they
@@ -49,8 +49,8 @@ public void SetItemSprite(Sprite itemSprite)
 		{
            // Assumes ItemId exists in the item list; Find returns null otherwise and the next line
            // throws.
-           ItemData temItemData = GameDataController.Instance.GetListOfItems().Find(x=>x.itemId == ItemId);
-           if(temItemData.itemActive)
+           ItemData itemData = GameDataController.Instance.GetListOfItems().Find(x=>x.itemId == ItemId);
+           if(itemData.itemActive)
            {
 		    SpriteItemBought.transform.gameObject.SetActive(true);
             SpriteItemBoughtInactive.transform.gameObject.SetActive(false);
@@ -70,25 +70,25 @@ public void SetItemSprite(Sprite itemSprite)
 	public void BuyItem()
 	{
 		ShopController.Instance.SetCurrentItem(ItemId);
-        GameObject tempObject = GUI_Controller.Instance.GetCurrentGUIGroup().guiModalWindow.gameObject;
-        ItemData tempItem = GameDataController.Instance.GetListOfItems().Find(x=>x.itemId == ItemId);
+        GameObject modalWindow = GUI_Controller.Instance.GetCurrentGUIGroup().guiModalWindow.gameObject;
+        ItemData itemData = GameDataController.Instance.GetListOfItems().Find(x=>x.itemId == ItemId);
         // Unowned items open the current group's modal window; owned items flip their active state
         // instead.
-        if(!tempItem.itemPurchased)
+        if(!itemData.itemPurchased)
         {
-           tempObject.SetActive(true);
+           modalWindow.SetActive(true);
         }
         else
         {
-           tempItem.itemActive = !tempItem.itemActive;
+           itemData.itemActive = !itemData.itemActive;
            //Add item to user
-               if(tempItem.itemActive && User.ListOfItemsActive.Find(x=>x.ItemId== tempItem.itemId)==null)
+               if(itemData.itemActive && User.ListOfItemsActive.Find(x=>x.ItemId== itemData.itemId)==null)
                {
-                   User.ListOfItemsActive.Add(new ItemPurchased(tempItem.itemId));
+                   User.ListOfItemsActive.Add(new ItemPurchased(itemData.itemId));
                }
-               else if(!tempItem.itemActive&& User.ListOfItemsActive.Find(x=>x.ItemId== tempItem.itemId)!=null)
+               else if(!itemData.itemActive&& User.ListOfItemsActive.Find(x=>x.ItemId== itemData.itemId)!=null)
                {
-                   User.ListOfItemsActive.Remove(User.ListOfItemsActive.Find(x=>x.ItemId== tempItem.itemId));
+                   User.ListOfItemsActive.Remove(User.ListOfItemsActive.Find(x=>x.ItemId== itemData.itemId));
                }
 
 				// Saves after the list change so the active state survives a restart.

@@ -184,8 +184,7 @@ public class JudoControl : MiniGameControl {
                 if (challengeCounterPerCycle == challengesPerCycle - 1)
                 {
                     queuedAnimationID = Random.Range(0, animationCount);
-                    // ID 4 is redrawn while the bear's x scale is positive. An animationCount of 1
-                    // with only ID 4 available would loop here forever.
+                    // ID 4 is redrawn while the bear's x scale is positive.
                     while (queuedAnimationID == 4 && JudoBearManager.instance.transform.localScale.x > 0f)
                         queuedAnimationID = Random.Range(0, animationCount);
                     ShowNextChallenge(queuedAnimationID);
@@ -282,8 +281,7 @@ public class JudoControl : MiniGameControl {
         HideAllChallenges();
 
         // Take the next challenge, and show it
-        ChallengeGroup cg = judoMatchSettings.GetNextChallengeGroup(difficulty, animationID);
-        this.currentChallengeGroup = cg;
+        this.currentChallengeGroup = judoMatchSettings.GetNextChallengeGroup(difficulty, animationID);
     }
 
 

@@ -11,10 +11,10 @@ public class ObstacleSpawner : MonoBehaviour {
     {
         Vector3 pos = transform.position.withY(Obstacle.position.y);
 
-        Transform o = (Transform)Instantiate(Obstacle, pos, transform.rotation);
+        Transform copy = (Transform)Instantiate(Obstacle, pos, transform.rotation);
         // The copy is parented to this spawner's parent, so it is moved and removed along with the
         // same track piece.
-        o.parent = transform.parent;
+        copy.parent = transform.parent;
         Destroy(this.gameObject);
     }
 

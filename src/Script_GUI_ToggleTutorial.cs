@@ -12,7 +12,7 @@ public class Script_GUI_ToggleTutorial : MonoBehaviour
     void OnEnable()
     {
             GameDataController.RefreshLangaugeManager();
-        Toggle tempVar = GetComponent<Toggle>();
+        Toggle toggle = GetComponent<Toggle>();
         // Deactivating here does not stop the rest of this method, so the toggle state and label
         // are still set.
         if(GameController.Instance.IsFirstTimePlayingGame())
@@ -21,12 +21,12 @@ public class Script_GUI_ToggleTutorial : MonoBehaviour
         }
         if(GameController.Instance.IsTutorialEnabled())
         {
-            tempVar.isOn = true;
+            toggle.isOn = true;
             toggleText.text = SmartLocalization.LanguageManager.Instance.GetTextValue("disableHints");
         }
         else
         {
-            tempVar.isOn = false;
+            toggle.isOn = false;
                         toggleText.text = SmartLocalization.LanguageManager.Instance.GetTextValue("enableHints");
 
         }
@@ -34,10 +34,10 @@ public class Script_GUI_ToggleTutorial : MonoBehaviour
     public void ToggleTutorial()
     {
 
-            Toggle tempVar = GetComponent<Toggle>();
+            Toggle toggle = GetComponent<Toggle>();
 
         // isOn has already changed when this runs, so an on toggle offers to disable hints.
-        if(tempVar.isOn)
+        if(toggle.isOn)
         {
                  toggleText.text = SmartLocalization.LanguageManager.Instance.GetTextValue("disableHints");
         }
@@ -47,7 +47,7 @@ public class Script_GUI_ToggleTutorial : MonoBehaviour
         }
         NumberOfChanges++; 
         // OnEnable setting isOn to the saved value also lands here; only a change saves.
-        if(tempVar.isOn != GameController.Instance.IsTutorialEnabled())
+        if(toggle.isOn != GameController.Instance.IsTutorialEnabled())
         {
             GameController.Instance.ToggleTutorial();
         }

@@ -17,12 +17,12 @@ public class ShopControlBase : MonoBehaviour
 	    List<ItemData> listOfItemData =   GameDataController.Instance.GetListOfItems(); 
 		foreach(ItemPurchased item in User.ListOfItemsPurchased)
 		{
-			ItemData temp =  listOfItemData.Find(x=>x.itemId == item.ItemId);
+			ItemData itemData =  listOfItemData.Find(x=>x.itemId == item.ItemId);
 			
             // Only active items whose game id matches the current game are applied.
-            if(User.ListOfItemsActive.Find(x=>x.ItemId==	item.ItemId)!=null && GameController.Instance.GetCurrentGameId() == temp.itemGameId)
+            if(User.ListOfItemsActive.Find(x=>x.ItemId==	item.ItemId)!=null && GameController.Instance.GetCurrentGameId() == itemData.itemGameId)
             {
-			 ReplaceGameElements(temp);
+			 ReplaceGameElements(itemData);
             }
 		}
       

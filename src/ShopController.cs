@@ -75,8 +75,7 @@ public class ShopController : MonoBehaviour
 
     public int GetItemPrice(PriceType priceType)
     {
-        int itemPrice = ListOfUnlockingPrices.Find(x => x.PriceType.Equals(priceType)).Price;
-        return itemPrice;
+        return ListOfUnlockingPrices.Find(x => x.PriceType.Equals(priceType)).Price;
     }
 
     public int GetUnlockingHighScore(PriceType priceType)
@@ -126,8 +125,7 @@ public class ShopController : MonoBehaviour
     public void UpdateUserCoins(int itemId)
     {
         PriceType priceType = GameDataController.Instance.GetListOfItems().Find(x => x.itemId.Equals(itemId)).priceType;
-        int userCoinsReduceAmount = GetItemPrice(priceType);
-        User.coinsEarned -= userCoinsReduceAmount;
+        User.coinsEarned -= GetItemPrice(priceType);
         PlayerController.Instance.SaveUserDataToDevice();
         GlitchDebug.Log("----------------------------- User Coins Left = " + User.coinsEarned, "GUI");
     }

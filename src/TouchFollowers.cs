@@ -16,7 +16,7 @@ public class TouchFollowers : MonoBehaviour {
     }
 
 	void LateUpdate () {
-		//add cells for every touch
+		//add a follower for every new touch
 		for (int i = transform.childCount; i < Input.touchCount; i++)
 		{
 			GameObject newGO = (GameObject) Instantiate(MouseFollowerPrefab, listenCamera.ScreenToWorldPoint(Input.GetTouch(i).position), Quaternion.identity);

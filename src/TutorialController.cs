@@ -81,8 +81,8 @@ public class TutorialController : MonoBehaviour {
         disablableObject.SetActive(true);
 
         if (tapper != null) {
-            // The hand starts its slow first approach only when no tutorial is already up; later
-            // messages use the quicker repeat path.
+            // The hand takes its 3-second first approach only when no tutorial is already up;
+            // later messages use the 5-second repeat path.
             tapper.StartTap (!isShowingTutorial);
         }
         
@@ -111,13 +111,13 @@ public class TutorialController : MonoBehaviour {
             float sizeY = 60.0f;
             // The picture keeps its aspect ratio at 60 units high, so a 120x60 sprite gets a width
             // of 120.
-            float width = message.picture.rect.width/ message.picture.rect.height;
+            float aspectRatio = message.picture.rect.width/ message.picture.rect.height;
             tutorialImage.sprite = message.picture;
-            tutorialImageLayout.preferredWidth = sizeY * width;
+            tutorialImageLayout.preferredWidth = sizeY * aspectRatio;
             tutorialImageLayout.preferredHeight = sizeY;
         }
        
-        tutorialPanelRect.anchoredPosition = new Vector2 (message.position.x, message.position.y);
+        tutorialPanelRect.anchoredPosition = message.position;
         tutorialPanelRect.anchorMin = tutorialPanelRect.anchorMax = message.anchor;
         tutorialPanelRect.pivot = message.pivot;
     }

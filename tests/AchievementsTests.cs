@@ -10,7 +10,7 @@ public class AchievementsTests {
 	[Fact]
 	public void ProgressIsReportedAsPercentOfEachTargetAndNeverFalls() {
 		GlitchNative.Achievements.Clear();
-		typeof(AchievementsManager).GetField("pancakesFlipLastReport", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+		typeof(AchievementsManager).GetField("pancakesCatchLastReport", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
 		AchievementsManager.NewSession();
 		for (int i = 0; i < 250; i++) {
 			AchievementsManager.PancakeFlipped();

@@ -71,7 +71,7 @@ public class SceneryTests : EngineTest {
 		Random.InitState(1);
 		HashSet<string> sprites = new HashSet<string>();
 		for (int i = 0; i < 5; i++) {
-			GameObject tent = (GameObject)Object.Instantiate(prefab);
+			GameObject tent = Object.Instantiate(prefab);
 			int flagsOn = 0;
 			foreach (Transform flag in tent.transform) {
 				if (flag.gameObject.activeSelf) flagsOn++;
